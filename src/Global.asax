@@ -1,0 +1,1 @@
+<%@ Application Inherits="health.Global" Language="C#" %>
