@@ -370,6 +370,8 @@ namespace health.aspx
         protected void btnsearch_ServerClick(object sender, System.EventArgs e)
         {
             btnout.Enabled = true;
+            gdv.Visible = true;
+            Pager1.Visible = true;
             DataGridDataBind();
         }
 
@@ -424,6 +426,7 @@ namespace health.aspx
         protected void ddl_field1_SelectedIndexChanged(object sender, EventArgs e)
         {
             tb_value1.Text = "";
+            MyBind();
         }
         protected void ddl_pro_property_old_SelectedIndexChanged(object sender, EventArgs e)
         {

@@ -68,7 +68,7 @@ namespace health.aspx
 				init_pro_property();
                 init_dept();
                 Panel1.Visible = false;
-                btnreset.Attributes.Add("onclick", "window.location='jktj.aspx';");
+                btnreset.Attributes.Add("onclick", "window.location='jktj.aspx';return false;");
 			}
 			
 		}

@@ -46,7 +46,7 @@ function checkall() {
 </asp:DropDownList></td>
 <td><asp:Label ID="Label12" runat="server" Text="条件:" /></td>
 <td><asp:DropDownList ID="ddl_tj1" runat="server">
-<asp:ListItem Value="=">=</asp:ListItem><asp:ListItem Value=">">&gt;</asp:ListItem><asp:ListItem Value="<">&lt;</asp:ListItem><asp:ListItem Value="like">包含</asp:ListItem>
+<asp:ListItem Value="=">=</asp:ListItem><asp:ListItem Value=">" Text=">" /><asp:ListItem Value="<" Text="<" /><asp:ListItem Value="like">包含</asp:ListItem>
 </asp:DropDownList></td>
 <td><asp:Label ID="Label13" runat="server" Text="值:" /></td>
 <td><asp:TextBox ID="tb_value1" runat="server" OnTextChanged="tb_value1_TextChanged" /></td>
@@ -61,7 +61,7 @@ function checkall() {
 <td><asp:DropDownList ID="ddl_pro_property_old" runat="server" OnSelectedIndexChanged="ddl_pro_property_old_SelectedIndexChanged" /></td>
 <td><asp:Label ID="Label9" runat="server" Text="条件:" /></td>
 <td><asp:DropDownList ID="ddl_tj" runat="server">
-<asp:ListItem Value="=">=</asp:ListItem><asp:ListItem Value=">">&gt;</asp:ListItem><asp:ListItem Value="<">&lt;</asp:ListItem><asp:ListItem Value="like">包含</asp:ListItem>
+<asp:ListItem Value="=">=</asp:ListItem><asp:ListItem Value=">" Text=">" /><asp:ListItem Value="<" Text="<" /><asp:ListItem Value="like">包含</asp:ListItem>
 </asp:DropDownList></td>
 <td><asp:Label ID="Label10" runat="server" Text="值:" /></td>
 <td><asp:TextBox ID="tb_value" runat="server" /></td>

@@ -36,7 +36,7 @@
 </asp:DropDownList></td>
 <td><asp:Label ID="Label12" runat="server" Text="条件:" /></td>
 <td><asp:DropDownList ID="ddl_tj1" runat="server">
-<asp:ListItem Value="=">=</asp:ListItem><asp:ListItem Value=">">&gt;</asp:ListItem><asp:ListItem Value="<">&lt;</asp:ListItem><asp:ListItem Value="like">包含</asp:ListItem>
+<asp:ListItem Value="=">=</asp:ListItem><asp:ListItem Value=">" Text=">" /><asp:ListItem Value="<" Text="<" /><asp:ListItem Value="like">包含</asp:ListItem>
 </asp:DropDownList></td>
 <td><asp:Label ID="Label13" runat="server" Text="值:" /></td>
 <td><asp:TextBox ID="tb_value1" runat="server" /></td>
@@ -51,7 +51,7 @@
 <asp:DropDownList ID="ddl_pro_property_old" runat="server" /></td>
 <td><asp:Label ID="Label9" runat="server" Text="条件:" /></td>
 <td><asp:DropDownList ID="ddl_tj" runat="server">
-<asp:ListItem Value="=">=</asp:ListItem><asp:ListItem Value=">">&gt;</asp:ListItem><asp:ListItem Value="<">&lt;</asp:ListItem><asp:ListItem Value="like">包含</asp:ListItem>
+<asp:ListItem Value="=">=</asp:ListItem><asp:ListItem Value=">" Text=">" /><asp:ListItem Value="<" Text="<" /><asp:ListItem Value="like">包含</asp:ListItem>
 </asp:DropDownList></td>
 <td><asp:Label ID="Label10" runat="server" Text="值:" /></td>
 <td><asp:TextBox ID="tb_value" runat="server" /></td>
