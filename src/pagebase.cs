@@ -227,14 +227,14 @@ namespace health
         {
             string cmdtext;
             System.Data.DataSet tempDs;
-            cmdtext = "select * from t_system_department where fatherid='" + SqlText(id) + "'";
+            cmdtext = "select * from t_system_department where parent_id='" + SqlText(id) + "'";
             tempDs = con.getdataset(cmdtext);
             for (int i = 0; i < tempDs.Tables[0].Rows.Count; i++)
             {
                 string id2 = tempDs.Tables[0].Rows[i]["id"].ToString();
                 // Appends to sid without clearing it first, so callers reset sid before a fresh
                 // walk; the walk is depth-first and recurses without a visited check, so a cycle
-                // in fatherid never ends.
+                // in parent_id never ends.
                 if (sid == "")
                 {
                     sid = id2;

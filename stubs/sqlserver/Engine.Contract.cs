@@ -20,7 +20,7 @@ namespace SqlServerStandIn
         public List<ResultColumn> Columns;
         public List<object[]> Rows;          // values are of the column's Type, or DBNull.Value
         public int RowCount = -1;
-        public SqlServerError Error;         // set on the last entry when the batch stopped on an error
+        public SqlServerError Error;         // set on the entry of a failed statement; the last entry when the error stopped the batch
     }
 
     /// <summary>A T-SQL error as SQL Server reports it; the front sends it as an ERROR token.</summary>
