@@ -13,9 +13,9 @@ namespace SqlServerStandIn
 {
     sealed class TdsConnection
     {
-        static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };   // SQL_Latin1_General_CP1_CI_AS
+        static readonly byte[] Collation = { 0x04, 0x08, 0x90, 0x01, 0x00 };   // Chinese_PRC_CI_AS
         static readonly byte[] Version = { 15, 0, 0x07, 0xD0 };                 // 15.0.2000
-        static readonly Encoding Ansi = CodePagesEncodingProvider.Instance.GetEncoding(1252);
+        static readonly Encoding Ansi = CodePagesEncodingProvider.Instance.GetEncoding(936);
         static readonly DateTime Epoch = new DateTime(1900, 1, 1);
 
         readonly Socket sock;
