@@ -32,7 +32,7 @@
 </tr>
 <tr>
 <td class="sys_grid_cell_label"><asp:Label ID="Label12" runat="server" Text="治疗情况" /></td><td><asp:TextBox ID="tb_cure" runat="server" ReadOnly="true" /></td>
-<td class="sys_grid_cell_label"><asp:Label ID="Label13" runat="server" Text="备注" /></td><td colspan="3"><asp:TextBox ID="tb_memo" runat="server" ReadOnly="true" Width="100%" /></td>
+<td class="sys_grid_cell_label"><asp:Label ID="Label13" runat="server" Text="备注" /></td><td colspan="3"><asp:TextBox ID="tb_memo" runat="server" ReadOnly="true" Width="95%" /></td>
 </tr>
 </table>
 <div style="margin:6px 0">
