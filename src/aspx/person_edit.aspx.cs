@@ -326,6 +326,7 @@ namespace health.aspx
                         con.executesql(sqlstr);
                         ShowMessage("保存成功!");
                         isnew = false;
+                        id = user_id;
                     }
                     catch (Exception ex)
                     {
