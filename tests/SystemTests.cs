@@ -86,19 +86,19 @@ public class SystemTests
         p = b.Post(p, "btn_save", new() { ["tvBase"] = NodeIndex(p, type), ["tb_info_type"] = renamed });
         Assert.Contains("alert('修改成功!')", p.Html);
         p = b.Get("aspx/sys/info_type.aspx");
-        Assert.Empty(p.Doc.QuerySelectorAll("#tvBase a").Where(a => a.TextContent == type));
+        Assert.DoesNotContain(p.Doc.QuerySelectorAll("#tvBase a"), a => a.TextContent == type);
 
         p = b.Post(p, "btnDelete", new() { ["tvBase"] = NodeIndex(p, renamed) });
         Assert.Contains("alert('删除成功!')", p.Html);
         p = b.Get("aspx/sys/info_type.aspx");
-        Assert.Empty(p.Doc.QuerySelectorAll("#tvBase a").Where(a => a.TextContent == renamed));
+        Assert.DoesNotContain(p.Doc.QuerySelectorAll("#tvBase a"), a => a.TextContent == renamed);
 
         string role = NodeIndex(p, "角色类型");
         p = b.Post(p, "btn_save", new() { ["tvBase"] = role, ["tb_info_type"] = renamed });
         Assert.Contains("alert('该类型由系统定义，不能修改!')", p.Html);
         p = b.Post(p, "btnDelete", new() { ["tvBase"] = role });
         Assert.Contains("alert('该类型由系统定义，不能删除!')", p.Html);
-        Assert.Single(b.Get("aspx/sys/info_type.aspx").Doc.QuerySelectorAll("#tvBase a").Where(a => a.TextContent == "角色类型"));
+        Assert.Single(b.Get("aspx/sys/info_type.aspx").Doc.QuerySelectorAll("#tvBase a"), a => a.TextContent == "角色类型");
     }
 
     [Fact]
@@ -175,8 +175,13 @@ public class BackupTests
         Assert.Contains("备份成功", p["infoLabel"].TextContent);
         Assert.Contains(name + ".bak", p["grdSQ"].TextContent);
 
+        var types = b.Get("aspx/sys/info_type.aspx");
+        b.Post(types, "btn_add", new() { ["tb_info_type"] = name });
+        Assert.Contains(name, b.Get("aspx/sys/info_type.aspx")["tvBase"].TextContent);
+
         p = b.Post(p, "restoreButton", new() { ["pathTextBox"] = name });
         Assert.Contains("恢复成功", p["infoLabel"].TextContent);
+        Assert.DoesNotContain(name, b.Get("aspx/sys/info_type.aspx")["tvBase"].TextContent);
 
         p = b.Post(p, "Pager1_btn_del", new() { ["pathTextBox"] = "" });
         Assert.Contains("请选择一条记录!", p["infoLabel"].TextContent);

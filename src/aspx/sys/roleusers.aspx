@@ -29,7 +29,7 @@ function pick(grid, hidden) {
 <asp:Button ID="btnDelete" runat="server" Text="移出角色" OnClick="btnDelete_Click" OnClientClick="pick('gv_groupuser','hdnRecentKey')" />
 <asp:GridView ID="gv_groupuser" runat="server" AutoGenerateColumns="false" AllowSorting="true" OnSorting="gv_groupuser_Sorting" Width="100%" PagerSettings-Visible="false">
 <Columns>
-<asp:TemplateField><ItemTemplate><input type="checkbox" value='<%# Eval("user_id") %>' /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField><ItemTemplate><input type="checkbox" value='<%# DataBinder.Eval(Container.DataItem, "user_id") %>' /></ItemTemplate></asp:TemplateField>
 <asp:BoundField DataField="user_id" HeaderText="用户号" SortExpression="user_id" />
 <asp:BoundField DataField="user_name" HeaderText="姓名" SortExpression="user_name" />
 <asp:BoundField DataField="dept_name" HeaderText="部门" SortExpression="dept_name" />
@@ -47,7 +47,7 @@ function pick(grid, hidden) {
 <asp:Button ID="btnAdd" runat="server" Text="加入角色" OnClick="btnAdd_Click" OnClientClick="pick('gv_otheruser','tbhSelectID')" />
 <asp:GridView ID="gv_otheruser" runat="server" AutoGenerateColumns="false" AllowSorting="true" OnSorting="gv_otheruser_Sorting" Width="100%" PagerSettings-Visible="false">
 <Columns>
-<asp:TemplateField><ItemTemplate><input type="checkbox" value='<%# Eval("user_id") %>' /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField><ItemTemplate><input type="checkbox" value='<%# DataBinder.Eval(Container.DataItem, "user_id") %>' /></ItemTemplate></asp:TemplateField>
 <asp:BoundField DataField="user_id" HeaderText="用户号" SortExpression="user_id" />
 <asp:BoundField DataField="user_name" HeaderText="姓名" SortExpression="user_name" />
 <asp:BoundField DataField="dept_name" HeaderText="部门" SortExpression="dept_name" />
