@@ -136,6 +136,9 @@ public class DeptPersonTests
 
         var sorted = b.Post(list, "gdv", new() { ["__EVENTARGUMENT"] = "Sort$员工姓名" });
         Assert.Equal(names.OrderByDescending(x => x, StringComparer.Ordinal), Names(sorted));
+        Assert.Contains("员工姓名▼", sorted.Text);
+        sorted = b.Post(sorted, "gdv", new() { ["__EVENTARGUMENT"] = "Sort$员工姓名" });
+        Assert.Equal(names.OrderBy(x => x, StringComparer.Ordinal), Names(sorted));
 
         var page1 = b.Post(list, "Pager1_listRowNum", new() { ["Pager1_listRowNum"] = "5" });
         Assert.Equal(5, Names(page1).Length);

@@ -159,7 +159,7 @@ namespace health.aspx
                     ddl_tj.SelectedValue = tj;
                 }
 				this.ViewState["SortOrder"]="ID";
-				this.ViewState["OrderDire"]="desc";
+				this.ViewState["OrderDire"]="Desc";
 				DataGridDataBind();
 			}
             Session["title"] = "员工信息";

@@ -17,6 +17,7 @@
 <asp:ListItem Value="birth_date">出生日期</asp:ListItem>
 <asp:ListItem Value="work_type">职务</asp:ListItem>
 <asp:ListItem Value="dept">部门</asp:ListItem>
+<asp:ListItem Value="factory_date">进厂日期</asp:ListItem>
 <asp:ListItem Value="blood">血型</asp:ListItem>
 <asp:ListItem Value="health">健康状况</asp:ListItem>
 </asp:DropDownList>
@@ -29,7 +30,7 @@
 <asp:GridView ID="gdv" runat="server" AutoGenerateColumns="false" CssClass="grid" AllowSorting="true"
  OnSorting="gdv_Sorting" OnRowDataBound="gdv_RowDataBound" PagerSettings-Visible="false">
 <Columns>
-<asp:TemplateField><ItemTemplate><input type="checkbox" value='<%# Eval("员工工号") %>' /></ItemTemplate></asp:TemplateField>
+<asp:TemplateField><ItemTemplate><input type="checkbox" value='<%# DataBinder.Eval(Container.DataItem, "员工工号") %>' /></ItemTemplate></asp:TemplateField>
 <asp:BoundField DataField="员工工号" HeaderText="员工工号" SortExpression="员工工号" />
 <asp:BoundField DataField="员工姓名" HeaderText="员工姓名" SortExpression="员工姓名" />
 <asp:BoundField DataField="性别" HeaderText="性别" SortExpression="性别" />
