@@ -198,3 +198,13 @@ insert into t_system_menu(menu_name, farther_id, url, sort_id) select '修改密
 -- The administrator role may do everything on every menu row (list.aspx shows the rows with if_query = 1).
 insert into t_system_role_right(role_id, menu_id, if_add, if_modify, if_delete, if_query, if_print, if_check)
     select r.id, m.id, 1, 1, 1, 1, 1, 1 from t_system_baseinfo r, t_system_menu m where r.info_type = '角色类型' and r.info_code = 'system'
+
+-- Two staff members with the 员工 role (the login tests use them): 1001 goes to his records, 1002 (flag '1')
+-- first has to change his password; 1001 may also open 修改密码 from the menu by a right of his own.
+insert into t_system_user(user_id, user_name, password, sex, dept_id, flag)
+    select '1001', '张三', '1001', '男', id, '0' from t_system_department where dept_name = '本单位'
+insert into t_system_user(user_id, user_name, password, sex, dept_id, flag)
+    select '1002', '李四', '1002', '女', id, '1' from t_system_department where dept_name = '本单位'
+insert into t_system_role_user(role_id, user_id) select id, '1001' from t_system_baseinfo where info_type = '角色类型' and info_code = 'employee'
+insert into t_system_role_user(role_id, user_id) select id, '1002' from t_system_baseinfo where info_type = '角色类型' and info_code = 'employee'
+insert into t_system_user_right(user_id, menu_id, if_query) select '1001', id, 1 from t_system_menu where menu_name = '修改密码'

@@ -73,6 +73,7 @@ function menu(n) {
 // 导航栏显示“组->项”
 function ShowSession(s) {
     var p = String(s).split(',');
-    var nav = window.top.frames['navigation'];
+    var nav = null, f = window.top.frames; // frames['navigation'] 会取到浏览器的 window.navigation
+    for (var i = 0; i < f.length; i++) if (f[i].name == 'navigation') nav = f[i];
     if (nav) nav.location = 'navigation.aspx?sTitle=' + encodeURIComponent(p[0]) + '&sDetail=' + encodeURIComponent(p[1] || '');
 }
