@@ -100,3 +100,39 @@ public class LoginFrameTests
             Assert.Contains("window.top.location ='/health/default.aspx'", b.Get(page).Html);
     }
 }
+
+/// <summary>Changes the trial's row behind the site, so it runs alone with the restore test.</summary>
+[Collection("restore")]
+public class TrialTests
+{
+    static object Sql(string sql, params (string, object)[] args)
+    {
+        using var c = new System.Data.SqlClient.SqlConnection("Data Source=127.0.0.1," +
+            (Environment.GetEnvironmentVariable("HEALTH_SQL_PORT") ?? "14330") + ";Initial Catalog=health;User ID=sa;Password=health");
+        c.Open();
+        var cmd = new System.Data.SqlClient.SqlCommand(sql, c);
+        foreach (var (n, v) in args) cmd.Parameters.AddWithValue(n, v);
+        return cmd.ExecuteScalar();
+    }
+
+    [Fact]
+    public void LoginIsRefusedWhenTheTrialIsOverOrItsRowIsGone()
+    {
+        Browser.Login();
+        var start = (string)Sql("select start from t_system_info");
+        try
+        {
+            Sql("update t_system_info set start=@s", ("@s", new health.DES().DesEncrypt(DateTime.Now.AddDays(-61).ToString("yyyy-MM-dd"), "YOUR_KEY")));
+            Assert.StartsWith("试用到期!", Browser.Login().Item2.Html);
+            Sql("update t_system_info set start=@s", ("@s", new health.DES().DesEncrypt(DateTime.Now.AddDays(-60).ToString("yyyy-MM-dd"), "YOUR_KEY")));
+            Assert.Contains("frame", Browser.Login().Item2.Url.AbsolutePath);
+            Sql("delete from t_system_info");
+            Assert.StartsWith("试用到期!", new Browser().Get("default.aspx").Html);
+        }
+        finally
+        {
+            Sql("delete from t_system_info");
+            Sql("insert into t_system_info(custom, sn, start) values('', '', @s)", ("@s", start));
+        }
+    }
+}
