@@ -31,7 +31,7 @@ namespace health.aspx
 			Response.ClearHeaders();
 			Response.Buffer = false;
 			Response.ContentType = "application/octet-stream";
-			Response.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(fileInfo.FullName, System.Text.Encoding.UTF8 ));
+			Response.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(fileInfo.Name, System.Text.Encoding.UTF8 ));
 			Response.AppendHeader("Content-Length", fileInfo.Length.ToString());
 			Response.WriteFile(fileInfo.FullName);
 			Response.Flush();
