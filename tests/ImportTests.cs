@@ -28,12 +28,12 @@ public class ImportTests
 
     static string Alert(Page p) => Regex.Match(p.Html, @"alert\('([^']*)'\)").Groups[1].Value;
 
-    /// <summary>The logged-in upload page, and a check type that has items with its template's header.</summary>
+    /// <summary>The logged-in upload page, the seeded check type and the header of its template.</summary>
     static (Browser, Page, string type, string[] header) OpenUpload()
     {
         var (b, _) = Browser.Login();
         var p = b.Get("aspx/dangan/upload.aspx");
-        string type = p["ddl_type"].QuerySelectorAll("option").Select(o => o.GetAttribute("value")).First(v => v != "");
+        const string type = "常规体检";
         var template = b.Post(p, "btn_download", new() { ["ddl_type"] = type });
         return (b, p, type, template.Html.TrimEnd('\t').Split('\t'));
     }
@@ -52,7 +52,7 @@ public class ImportTests
     {
         var (_, _, _, header) = OpenUpload();
         Assert.Equal(new[] { "工号(必输)", "姓名", "体检日期(必输)", "检查种类(必输)", "报告日期", "送检医生", "结论" }, header.Take(7));
-        Assert.True(header.Length > 7, string.Join(",", header));
+        Assert.Equal(new[] { "血压", "心率", "血糖", "胸部X线" }, header.Skip(7));
     }
 
     [Fact]
@@ -60,7 +60,7 @@ public class ImportTests
     {
         var (b, p, type, header) = OpenUpload();
         string user = Unique("imp");
-        var xls = Xls("Sheet1", header, Row(header, user, "2024-03-01"), Row(header, "", "2024-03-02"), Row(header, user, "2024-03-03"));
+        var xls = Xls("Sheet1", header, Row(header, user, "2024-03-01"), Row(header, user, "2024-13-45"), Row(header, user, "2024-03-03"));
         var done = b.Post(p, "btn_upload", new() { ["ddl_type"] = type }, ("fileup", "checks.xls", xls));
         Assert.Equal("数据成功上传2条,有1条失败！分别在第,2行,请整理出失败的数据重新导入！", Alert(done));
     }

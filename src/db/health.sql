@@ -178,6 +178,12 @@ insert into t_system_user(user_id, user_name, password, sex, dept_id, flag)
 insert into t_system_role_user(role_id, user_id)
     select id, 'admin' from t_system_baseinfo where info_type = '角色类型' and info_code = 'system'
 
+-- A check type to start from (its items name the columns r1... of t_check_info), for the import template.
+insert into t_info(type, item, item_name, sort_id) values ('常规体检', 'r1', '血压', 1)
+insert into t_info(type, item, item_name, sort_id) values ('常规体检', 'r2', '心率', 2)
+insert into t_info(type, item, item_name, sort_id) values ('常规体检', 'r3', '血糖', 3)
+insert into t_info(type, item, item_name, sort_id) values ('常规体检', 'r4', '胸部X线', 4)
+
 insert into t_system_menu(menu_name, farther_id, url, sort_id) values ('档案管理', 0, '', 1)
 insert into t_system_menu(menu_name, farther_id, url, sort_id) values ('系统管理', 0, '', 2)
 
