@@ -22,10 +22,10 @@ namespace System.Data.OleDb
         public OleDbException(string message, Exception inner) : base(message, inner) { }
     }
 
-    public sealed class OleDbConnection : IDisposable
+    public sealed class OleDbConnection
     {
         public OleDbConnection(string connectionString) { ConnectionString = connectionString; }
-        public string ConnectionString { get; set; }
+        public string ConnectionString { get; private set; }
 
         // The file named by Data Source (quotes allowed, as Jet takes them).
         public string DataSource
@@ -37,13 +37,9 @@ namespace System.Data.OleDb
                 return b.TryGetValue("Data Source", out v) ? Convert.ToString(v).Trim() : "";
             }
         }
-
-        public void Open() { }
-        public void Close() { }
-        public void Dispose() { }
     }
 
-    public sealed class OleDbDataAdapter : IDisposable
+    public sealed class OleDbDataAdapter
     {
         static readonly Regex Query = new Regex(@"^\s*select\s+\*\s+from\s+\[([^\]$]+)\$(?:([a-z]+)(\d+):([a-z]+)(\d+))?\]\s*;?\s*$", RegexOptions.IgnoreCase);
 
@@ -76,7 +72,7 @@ namespace System.Data.OleDb
                     throw NotFound(sheet + "$" + m.Groups[2].Value + m.Groups[3].Value + ":" + m.Groups[4].Value + m.Groups[5].Value);
             }
 
-            DataTable table = new DataTable(sheet + "$");
+            DataTable table = new DataTable("Table");
             try
             {
                 using (FileStream stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -115,21 +111,12 @@ namespace System.Data.OleDb
             {
                 throw new OleDbException("External table is not in the expected format.", e);
             }
-            // A sheet with not even a header row still gives one column, as Jet does.
-            if (table.Columns.Count == 0)
-                table.Columns.Add("F1", typeof(string));
             // Blank rows at the end are not part of the data.
             while (table.Rows.Count > 0 && Array.TrueForAll(table.Rows[table.Rows.Count - 1].ItemArray, v => v == DBNull.Value))
                 table.Rows.RemoveAt(table.Rows.Count - 1);
-
-            if (dataSet.Tables.Contains("Table"))
-                dataSet.Tables.Remove("Table");
-            table.TableName = "Table";
             dataSet.Tables.Add(table);
             return table.Rows.Count;
         }
-
-        public void Dispose() { }
 
         static OleDbException NotFound(string name)
         {
