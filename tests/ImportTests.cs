@@ -129,6 +129,12 @@ public class ImportTests
             Person(id1, "甲" + id1), Person(id1, "乙" + id1), Person(id2, "丙" + id2));
         var done = b.Post(p, "btn_imp", null, ("fileup", "people.xls", xls));
         Assert.Equal("数据成功上传2条,有1条失败！分别在第,2行,请整理出失败的数据重新导入！", Alert(done));
+        // The new department is in the tree, and its list shows the two imported employees.
+        var tree = b.Get("aspx/dangan/department.aspx");
+        var node = tree.Doc.QuerySelectorAll("#tvDept a").Single(a => a.TextContent == dept);
+        var list = b.Get(node.GetAttribute("href"), tree.Url);
+        Assert.Equal(new[] { "甲" + id1, "丙" + id2 }.Order(StringComparer.Ordinal),
+            list.Doc.QuerySelectorAll("#gdv tr").Skip(1).Select(r => r.Children[2].TextContent).Order(StringComparer.Ordinal));
         Assert.Equal("上传文件扩展名必须是xls!", Alert(b.Post(p, "btn_imp", null, ("fileup", "people.csv", xls))));
     }
 }
