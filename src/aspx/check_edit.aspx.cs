@@ -151,6 +151,7 @@ namespace health.aspx
 					show(this.id);
 					ddl_check_type.Enabled = false;
 				}
+				Session["usid"] = tb_user_id.Value;
 			}
 		}
 		#endregion
