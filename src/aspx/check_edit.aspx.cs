@@ -436,18 +436,19 @@ namespace health.aspx
 			string tbn=hd.Value;
 			string[] tb=tbn.Split(';');
 			string grow,brow;
+			string[] items=allfield.Split(',');
 			grow="";brow="";
 			for(int i=0;i<tb.Length;i++)
 			{
 				if(tb[i]=="''" || tb[i]==null)
 				{
 					grow+="null,";
-					brow=brow+"r"+Convert.ToString(i+1)+"=null,";
+					brow=brow+items[i]+"=null,";
 				}
 				else
 				{
 					grow=grow+"'"+sqlstr(tb[i])+"',";
-					brow=brow+"r"+Convert.ToString(i+1)+"='"+sqlstr(tb[i])+"',";
+					brow=brow+items[i]+"='"+sqlstr(tb[i])+"',";
 				}
 			}
 
