@@ -253,7 +253,7 @@ public class CheckTests
 
         var left = b.Post(p, "Pager1_btn_del", new() { ["hd"] = id });
         Assert.Contains("删除成功", left.Html);
-        Assert.Equal(1, Rows(left).Count);
+        Assert.Single(Rows(left));
         Assert.DoesNotContain(Rows(left), r => Key(r) == id);
     }
 }

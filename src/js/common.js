@@ -47,11 +47,12 @@ function ShowModal(url, done, width, height) {
 
 // 模式窗口中的页面：window.close() 先把 returnValue 交给打开它的窗口，再关闭整个窗口
 if (window.top.opener) {
+    var closeTop = window.top.close;
     window.close = function () {
         var op = window.top.opener;
         try { if (op.modalReturn) op.modalReturn(window.returnValue); } catch (e) { }
         window.top.open('', '_self');
-        Window.prototype.close.call(window.top);
+        closeTop.call(window.top);
     };
 }
 

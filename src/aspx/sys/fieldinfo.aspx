@@ -25,10 +25,10 @@
 <asp:TemplateField HeaderText="序号" />
 <asp:BoundField DataField="item" HeaderText="项目编号" SortExpression="item" />
 <asp:TemplateField HeaderText="项目名称" SortExpression="item_name">
-<ItemTemplate><asp:HiddenField ID="hdid" runat="server" Value='<%# Eval("id") %>' /><asp:TextBox ID="tb_item_name" runat="server" Text='<%# Eval("item_name") %>' /></ItemTemplate>
+<ItemTemplate><asp:HiddenField ID="hdid" runat="server" Value='<%# DataBinder.Eval(Container.DataItem, "id") %>' /><asp:TextBox ID="tb_item_name" runat="server" Text='<%# DataBinder.Eval(Container.DataItem, "item_name") %>' /></ItemTemplate>
 </asp:TemplateField>
 <asp:TemplateField HeaderText="排序号" SortExpression="sort_id">
-<ItemTemplate><asp:TextBox ID="tb_sort_id" runat="server" Width="60px" Text='<%# Eval("sort_id") %>' /></ItemTemplate>
+<ItemTemplate><asp:TextBox ID="tb_sort_id" runat="server" Width="60px" Text='<%# DataBinder.Eval(Container.DataItem, "sort_id") %>' /></ItemTemplate>
 </asp:TemplateField>
 </Columns>
 </asp:GridView>
