@@ -136,11 +136,14 @@ public class CheckTests
         Assert.DoesNotContain("肺功能", Grid(Items(b, type)).Select(g => g.name));
     }
 
-    /// <summary>An employee of the seed data (not admin): (user_id, user_name).</summary>
-    static (string id, string name) Employee(Browser b)
+    /// <summary>Adds an employee of 本单位 through person_edit; returns the staff number.</summary>
+    static string AddEmployee(Browser b, string name)
     {
-        var row = Rows(b.Get("aspx/dangan/person_gd.aspx"))[0];
-        return (row.Children[0].TextContent.Trim(), row.Children[1].TextContent.Trim());
+        var dept = b.Get("aspx/dangan/department.aspx").Doc.QuerySelectorAll("#tvDept a").First(a => a.TextContent == "本单位");
+        string id = Unique("e"), deptId = Regex.Match(dept.GetAttribute("href"), @"deptid=(\d+)").Groups[1].Value;
+        var p = b.Get($"aspx/dangan/person_edit.aspx?id=&deptid={deptId}&deptname=x");
+        Assert.Contains("保存成功", b.Post(p, "btn_save", new() { ["tb_user_id"] = id, ["tb_user_name"] = name }).Html);
+        return id;
     }
 
     [Fact]
@@ -148,24 +151,19 @@ public class CheckTests
     {
         var b = Login();
         Assert.Contains("person_gd.aspx", b.Get("aspx/dangan/frm_check_person.aspx").Html);
+        string prefix = Unique("员工");
+        var ids = Enumerable.Range(1, 6).Select(i => AddEmployee(b, prefix + i)).ToArray();
         var p = b.Get("aspx/dangan/person_gd.aspx");
-        var rows = Rows(p);
-        Assert.DoesNotContain(rows, r => r.Children[0].TextContent == "admin");
-        var (id, name) = (rows[0].Children[0].TextContent, rows[0].Children[1].TextContent);
-        Assert.Contains("check_gd.aspx?FromPage=frm_check_person.aspx&USERID=" + id + "'", rows[0].GetAttribute("onclick"));
-
-        var found = Rows(b.Post(p, "bntQuery", new() { ["ddl_tj"] = "user_name", ["tb_value"] = name }));
-        Assert.Contains(found, r => r.Children[0].TextContent == id);
-        Assert.All(found, r => Assert.Contains(name, r.Children[1].TextContent));
+        Assert.DoesNotContain(Rows(p), r => r.Children[0].TextContent == "admin");
 
         // the page size is shared with the records list beside it
-        var checks = b.Get("aspx/dangan/check_gd.aspx?USERID=" + id);
-        b.Post(checks, "Pager1_listRowNum", new() { ["Pager1_listRowNum"] = "5" });
-        p = b.Get("aspx/dangan/person_gd.aspx");
-        Assert.Equal(5, Rows(p).Count);
-        var next = Rows(b.Post(p, "Pager1_btnNextPage"));
-        Assert.NotEmpty(next);
-        Assert.DoesNotContain(next, r => r.Children[0].TextContent == id);
+        b.Post(b.Get("aspx/dangan/check_gd.aspx?USERID=" + ids[0]), "Pager1_listRowNum", new() { ["Pager1_listRowNum"] = "5" });
+        p = b.Post(b.Get("aspx/dangan/person_gd.aspx"), "bntQuery", new() { ["ddl_tj"] = "user_name", ["tb_value"] = prefix });
+        var rows = Rows(p).Concat(Rows(b.Post(p, "Pager1_btnNextPage"))).ToList();
+        Assert.Equal(new[] { 5, 6 }, new[] { Rows(p).Count, rows.Count });
+        Assert.Equal(ids, rows.Select(r => r.Children[0].TextContent));
+        Assert.Equal(prefix + "1", rows[0].Children[1].TextContent);
+        Assert.Contains("check_gd.aspx?FromPage=frm_check_person.aspx&USERID=" + ids[0] + "'", rows[0].GetAttribute("onclick"));
     }
 
     /// <summary>Opens a new check form for the employee, chooses the type and saves it with the item values.</summary>
@@ -182,8 +180,7 @@ public class CheckTests
     public void CheckFormLaysOutTheTypesItemsAndSavesAndUpdatesTheRecord()
     {
         var b = Login();
-        var (user, name) = Employee(b);
-        string type = NewType(b), date = RandomDate();
+        string name = Unique("员工"), user = AddEmployee(b, name), type = NewType(b), date = RandomDate();
         AddItem(b, type, "甲", "3");
         AddItem(b, type, "乙", "2");
 
@@ -227,7 +224,7 @@ public class CheckTests
     public void CheckRecordsAreListedSearchedSortedAndDeleted()
     {
         var b = Login();
-        var (user, _) = Employee(b);
+        string user = AddEmployee(b, Unique("员工"));
         Assert.Contains("请从左边列表选择人员", b.Get("aspx/dangan/check_gd.aspx").Html);
 
         string type = NewType(b), d1 = RandomDate(), d2 = DateTime.Parse(d1).AddDays(Random.Shared.Next(1, 900)).ToString("yyyy-MM-dd");

@@ -178,14 +178,6 @@ insert into t_system_user(user_id, user_name, password, sex, dept_id, flag)
 insert into t_system_role_user(role_id, user_id)
     select id, 'admin' from t_system_baseinfo where info_type = '角色类型' and info_code = 'system'
 
--- Sample staff (password 123456), so that the employee lists have someone to show.
-insert into t_system_user(user_id, user_name, password, sex, dept_id, flag) select '1001', '张伟', '123456', '男', id, '0' from t_system_department where dept_name = '本单位'
-insert into t_system_user(user_id, user_name, password, sex, dept_id, flag) select '1002', '王芳', '123456', '女', id, '0' from t_system_department where dept_name = '本单位'
-insert into t_system_user(user_id, user_name, password, sex, dept_id, flag) select '1003', '李强', '123456', '男', id, '0' from t_system_department where dept_name = '本单位'
-insert into t_system_user(user_id, user_name, password, sex, dept_id, flag) select '1004', '刘敏', '123456', '女', id, '0' from t_system_department where dept_name = '本单位'
-insert into t_system_user(user_id, user_name, password, sex, dept_id, flag) select '1005', '陈杰', '123456', '男', id, '0' from t_system_department where dept_name = '本单位'
-insert into t_system_user(user_id, user_name, password, sex, dept_id, flag) select '1006', '杨丽', '123456', '女', id, '0' from t_system_department where dept_name = '本单位'
-
 insert into t_system_menu(menu_name, farther_id, url, sort_id) values ('档案管理', 0, '', 1)
 insert into t_system_menu(menu_name, farther_id, url, sort_id) values ('系统管理', 0, '', 2)
 
