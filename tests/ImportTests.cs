@@ -63,6 +63,9 @@ public class ImportTests
         var xls = Xls("Sheet1", header, Row(header, user, "2024-03-01"), Row(header, user, "2024-13-45"), Row(header, user, "2024-03-03"));
         var done = b.Post(p, "btn_upload", new() { ["ddl_type"] = type }, ("fileup", "checks.xls", xls));
         Assert.Equal("数据成功上传2条,有1条失败！分别在第,2行,请整理出失败的数据重新导入！", Alert(done));
+        // The employee's check records list the two imported checks.
+        var checks = b.Get("aspx/dangan/check_gd.aspx?USERID=" + user).Doc.QuerySelectorAll("#gdv tr").Skip(1);
+        Assert.Equal(new[] { "2024-03-01 " + type, "2024-03-03 " + type }, checks.Select(r => r.Children[4].TextContent + " " + r.Children[5].TextContent).Order());
     }
 
     [Fact]
