@@ -114,7 +114,7 @@ public class ImportTests
         var good = Xls("Sheet1", header, Row(header, Unique("bad"), "2024-05-01"));
         Assert.Equal("请选择模板!", Alert(b.Post(p, "btn_download", new() { ["ddl_type"] = "" })));
         Assert.Equal("先选择模版类型!", Alert(b.Post(p, "btn_upload", new() { ["ddl_type"] = "" }, ("fileup", "a.xls", good))));
-        Assert.Equal("", Alert(b.Post(p, "btn_upload", new() { ["ddl_type"] = type })));
+        Assert.Equal("请选择上传文件!", Alert(b.Post(p, "btn_upload", new() { ["ddl_type"] = type })));
         Assert.Equal("上传文件扩展名必须是xls!", Alert(b.Post(p, "btn_upload", new() { ["ddl_type"] = type }, ("fileup", "a.txt", good))));
         // Not an .xls inside, no sheet named Sheet1: Jet's errors give the format message.
         foreach (var xls in new[] { "工号\t姓名\n"u8.ToArray(), Xls("数据", header, Row(header, "x", "2024-05-01")) })

@@ -310,9 +310,9 @@ namespace health.aspx
             }
             else
             {
-                // With no file chosen the click does nothing and shows no message.
                 if (fileup.Value == "")
                 {
+                    ShowMessage("请选择上传文件!");
                     return;
                 }
                 //针对当前上传文件生成新文件名，避免重名文件覆盖(日期加文件名)
