@@ -3,7 +3,8 @@ using System.Text.RegularExpressions;
 namespace Health.Tests;
 
 /// <summary>Employees and check records for the query pages, made once through the site's own pages:
-/// a check type with a numeric and a text item, a department with a sub-department, four employees.</summary>
+/// a check type with a numeric and a text item, a department with a sub-department, four employees, and an
+/// administrator of its own (ExpExcel reads the list cached under the user's id).</summary>
 public sealed class QueryData
 {
     static int n;
@@ -11,7 +12,7 @@ public sealed class QueryData
 
     public readonly string Type = Uniq("检"), Dept = Uniq("部"), Sub = Uniq("部");
     public readonly string N1 = Uniq("甲"), N2 = Uniq("乙"), N3 = Uniq("丙");
-    public string DeptId, E1, E2, E3, E4;
+    public string DeptId, E1, E2, E3, E4, Admin;
 
     public QueryData()
     {
@@ -26,6 +27,10 @@ public sealed class QueryData
         E2 = AddPerson(b, DeptId, N2, "rb_woman", "rb_b", "p2");
         E3 = AddPerson(b, root, N3, "rb_man", "rb_a", "p3");
         E4 = AddPerson(b, root, Uniq("丁"), "rb_man", "rb_o", "old");
+        Admin = AddPerson(b, root, Uniq("管"), "rb_man", "rb_o", "pa");
+        var roles = b.Get("aspx/sys/rolelist.aspx?type=user");
+        var members = b.Get(roles.Doc.QuerySelectorAll("#tvMenu a").First(a => a.TextContent == "系统管理员").GetAttribute("href"), roles.Url);
+        Assert.Contains("操作成功", b.Post(members, "btnAdd", new() { ["tbhSelectID"] = Admin }).Html);
         string[] r1 = { "3.5", "4.5", "5.5", "6.5", "6.8", "7.5" };
         for (int i = 0; i < 6; i++) AddCheck(b, E1, $"{2019 + i}-05-01", r1[i], i == 4 ? "偏高" : "正常");
         AddCheck(b, E2, "2023-06-01", "5.2", "正常");
@@ -86,7 +91,7 @@ public class QueryTests(QueryData d) : IClassFixture<QueryData>
     [Fact]
     public void HealthQueryFiltersByDepartmentEmployeeFieldCheckDatesAndItems()
     {
-        var (b, _) = Browser.Login();
+        var (b, _) = Browser.Login(d.Admin, "pa");
         var p = b.Get("aspx/dangan/jkcx.aspx");
         var r = Search(b, p, "u.user_id 员工工号,u.user_name 员工姓名", new() { ["ddl_dept"] = d.DeptId });
         Assert.Equal(new[] { "序号", "员工工号", "员工姓名" }, r.Doc.QuerySelectorAll("#gdv th").Select(h => h.TextContent));
@@ -120,7 +125,8 @@ public class QueryTests(QueryData d) : IClassFixture<QueryData>
     [Fact]
     public void HealthQueryPagesOpensTheEmployeeOrTheRecordExportsAndResets()
     {
-        var (b, _) = Browser.Login();
+        var (b, home) = Browser.Login(d.Admin, "pa");
+        Assert.EndsWith("/frame/main.aspx", home.Url.AbsolutePath);
         var r = Search(b, WithType(b), "u.user_id 工号,r1 白细胞");
         Assert.Equal(9, Grid(r).Length);
         r = b.Post(r, "Pager1$listRowNum", new() { ["Pager1$listRowNum"] = "5" });
@@ -155,7 +161,7 @@ public class QueryTests(QueryData d) : IClassFixture<QueryData>
     [Fact]
     public void StatisticsCountBloodTypesSexesAndChecksPerYear()
     {
-        var (b, _) = Browser.Login();
+        var (b, _) = Browser.Login(d.Admin, "pa");
         var p = b.Get("aspx/dangan/jktj.aspx");
         Assert.Null(p["ddl_pro_property"]);
         p = b.Post(p, "ddl_type", new() { ["ddl_type"] = "血型统计" });
