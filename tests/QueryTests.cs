@@ -107,7 +107,7 @@ public class QueryTests(QueryData d) : IClassFixture<QueryData>
         Assert.Equal(new[] { d.E1 }, Column(r, 1));
 
         // a check type lays out its items as column boxes and as the item to compare
-        p = WithType(b);
+        p = b.Post(WithType(b), "ddl_field1", new() { ["ddl_field1"] = "u.blood" });
         Assert.NotNull(p["r1"]);
         Assert.Contains(p.Doc.QuerySelectorAll("#ddl_pro_property_old option"), o => o.GetAttribute("value") == "r1" && o.TextContent == "白细胞");
         const string cols = "u.user_id 工号,p.check_date 体检日期,r1 白细胞";
@@ -164,6 +164,7 @@ public class QueryTests(QueryData d) : IClassFixture<QueryData>
         var (b, _) = Browser.Login(d.Admin, "pa");
         var p = b.Get("aspx/dangan/jktj.aspx");
         Assert.Null(p["ddl_pro_property"]);
+        Assert.Equal("window.location='jktj.aspx';return false;", p["btnreset"].GetAttribute("onclick"));
         p = b.Post(p, "ddl_type", new() { ["ddl_type"] = "血型统计" });
         var r = b.Post(p, "btnsearch", new() { ["ddl_dept"] = d.DeptId });
         Assert.Equal(new[] { "A 1", "B 1" }, Grid(r, "DataGrid2").Select(x => string.Join(" ", x)));
