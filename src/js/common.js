@@ -65,6 +65,12 @@ if (window.top.opener) {
     };
 })();
 
+// 停用的下拉框：Mono 只写 class="aspNetDisabled"，不写 disabled
+document.addEventListener('DOMContentLoaded', function () {
+    var s = document.getElementsByTagName('select');
+    for (var i = 0; i < s.length; i++) if (/\baspNetDisabled\b/.test(s[i].className)) s[i].disabled = true;
+});
+
 // 折叠或展开菜单组
 function menu(n) {
     var m = document.getElementById('submenu_' + n);

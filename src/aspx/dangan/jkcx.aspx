@@ -92,6 +92,8 @@ function checkall() {
 <asp:GridView ID="gdv" runat="server" Width="100%" AllowSorting="true" OnSorting="gdv_Sorting" OnRowDataBound="gdv_RowDataBound" PagerSettings-Visible="false" />
 <uc1:Pager id="Pager1" runat="server" />
 </form>
-<script type="text/javascript"><%= msg %></script>
+<script type="text/javascript"><%= msg %>
+// 体检信息窗口只供查看：关闭后不重载本页，查询结果留着
+function OnRowClickRefresh(page, key) { ShowModal('../showModal.aspx?url=' + page + '?id=' + key, function () { }); }</script>
 </body>
 </html>
