@@ -139,7 +139,6 @@ namespace Microsoft.Web.UI.WebControls
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
-            writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "tv");
             base.AddAttributesToRender(writer);
         }
