@@ -98,6 +98,9 @@ public class LoginFrameTests
         var b = new Browser();
         foreach (var page in new[] { "list.aspx", "bottom.aspx", "frame/title.aspx" })
             Assert.Contains("window.top.location ='/health/default.aspx'", b.Get(page).Html);
+        var alone = b.Raw("aspx/dangan/person_query_grid.aspx").Content;
+        Assert.Equal("utf-8", alone.Headers.ContentType.CharSet, ignoreCase: true);
+        Assert.Contains("您长时间没有操作本系统", alone.ReadAsStringAsync().Result);
     }
 }
 

@@ -123,6 +123,21 @@ public class QueryTests(QueryData d) : IClassFixture<QueryData>
     }
 
     [Fact]
+    public void HealthQuerySortsByTheClickedHeaderEachWayAndExportsInThatOrder()
+    {
+        var (b, _) = Browser.Login(d.Admin, "pa");
+        var r = Search(b, WithType(b), "r1 白细胞", new() { ["ddl_dept"] = d.DeptId });
+        string[] asc = { "3.0", "3.5", "4.5", "5.2", "5.5", "6.5", "6.8", "7.5" };
+        Assert.NotEqual(asc, Column(r, 1));
+        r = b.Post(r, "gdv", new() { ["__EVENTARGUMENT"] = "Sort$白细胞" });
+        Assert.Equal(asc, Column(r, 1));
+        r = b.Post(r, "gdv", new() { ["__EVENTARGUMENT"] = "Sort$白细胞" });
+        Assert.Equal(asc.Reverse(), Column(r, 1));
+        var xls = b.Post(r, "btnout").Html;
+        Assert.True(xls.IndexOf("7.5") < xls.IndexOf("3.0"));
+    }
+
+    [Fact]
     public void HealthQueryPagesOpensTheEmployeeOrTheRecordExportsAndResets()
     {
         var (b, home) = Browser.Login(d.Admin, "pa");

@@ -80,6 +80,7 @@ public class SystemTests
         var link = p.Doc.QuerySelectorAll("#tvBase a").Single(a => a.TextContent == type);
         Assert.Equal("baseinfo", link.GetAttribute("target"));
         Assert.Equal("baseinfo.aspx?typeId=" + type, link.GetAttribute("href"));
+        Assert.Empty(Names(b.Get("aspx/sys/baseinfo.aspx?typeId=" + Esc(type)), "gdv"));
         p = b.Post(p, "btn_add", new() { ["tb_info_type"] = type });
         Assert.Contains("alert('该类型已经存在!')", p.Html);
 

@@ -352,6 +352,8 @@ namespace health.aspx
                 ShowMessage("没有相关数据!");
                 return;
             }
+            if (this.ViewState["SortOrder"] != null && dv.Table.Columns.Contains((string)this.ViewState["SortOrder"]))
+                dv.Sort = (string)this.ViewState["SortOrder"] + " " + (string)this.ViewState["OrderDire"];
 
             Pager1.RecordCount = dv.Count;//绑定记录总数
             Pager1.PageSize = int.Parse(rownum);//绑定每页记录总数

@@ -180,7 +180,7 @@ namespace health.aspx.sys
 				tiaojian="";
 			else
 				tiaojian=" and "+tj+" like @value";
-			SqlDataAdapter sqlda=new SqlDataAdapter("select id,info_name,info_desc,info_code,sort_id,if_valid from t_system_baseinfo where info_type=@type"+tiaojian,con.sqlcon);
+			SqlDataAdapter sqlda=new SqlDataAdapter("select id,info_name,info_desc,info_code,sort_id,if_valid from t_system_baseinfo where info_type=@type and info_name is not null"+tiaojian,con.sqlcon);
 			sqlda.SelectCommand.Parameters.Add("@type",SqlDbType.NVarChar,50).Value=type_id;
 			sqlda.SelectCommand.Parameters.Add("@value",SqlDbType.NVarChar,200).Value="%"+txtvalue+"%";
 			DataSet ds=new DataSet();
