@@ -22,7 +22,7 @@ namespace health
 			// 在此处放置用户代码以初始化页面
 			if (!IsPostBack)
 			{
-				lblTit.Text=Request.Params["Tit"];
+				lblTit.Text=Server.HtmlEncode(Request.Params["Tit"]);
 
 				try
 				{

@@ -248,9 +248,12 @@ namespace health
 			else
 			{
 				string flag="";
-				string sStr="select id,user_id,user_name,sex,password,flag,(select dept_name from t_system_department where dept_id=id) deptname,dept_id from t_system_user where user_ID='"+uid+"' and password='"+pwd.Replace("'","''")+"'";
-				
-				SqlDataReader dataReader=con.getdatareader(sStr);
+				string sStr="select id,user_id,user_name,sex,password,flag,(select dept_name from t_system_department where dept_id=id) deptname,dept_id from t_system_user where user_ID=@uid and password=@pwd";
+				SqlCommand cmd=new SqlCommand(sStr,con.sqlcon);
+				cmd.Parameters.Add("@uid",SqlDbType.VarChar,50).Value=uid;
+				cmd.Parameters.Add("@pwd",SqlDbType.VarChar,50).Value=pwd;
+				con.sqlcon.Open();
+				SqlDataReader dataReader=cmd.ExecuteReader();
 				try
 				{
 					if(dataReader.Read()) 
@@ -274,6 +277,7 @@ namespace health
 				catch
 				{
 					msg="alert('用户名或密码错误!')";
+					return;
 				}
 				finally
 				{
@@ -297,6 +301,8 @@ namespace health
 				{
 					dataReader2.Close() ;
 					con.sqlcon.Close() ;
+					msg="alert('读取用户角色失败!')";
+					return;
 				}
 				dataReader2.Close() ;
 				con.sqlcon.Close() ;

@@ -39,6 +39,7 @@ namespace health
                 }
                 catch
                 {
+                    msg = "alert('菜单加载失败!')";
                 }
             }
 		}
@@ -83,10 +84,10 @@ namespace health
             {
                 menuId = menuId + ds3.Tables[0].Rows[i]["menu_id"].ToString() + ",";
             }
-            if (ds3.Tables[0].Rows.Count > 0)
-                menuId = menuId.Substring(0, menuId.LastIndexOf(','));
-            else
+            if (menuId != "")
                 menuId = menuId.Substring(0, menuId.LastIndexOf(','));//将最后一个逗号去掉
+            else
+                menuId = "0";//没有权限时不显示任何菜单
             for (i = 0; i < ds.Tables[0].Rows.Count; i++)
             {
                 stemp = ds.Tables[0].Rows[i]["menu_name"].ToString();

@@ -70,12 +70,11 @@ namespace health
             {
                 menuId = menuId + tmpDs.Tables[0].Rows[i]["menu_id"].ToString() + ",";
             }
-            // Both branches drop the trailing comma; if neither query returned rows menuId is "",
-            // LastIndexOf gives -1 and Substring throws.
-            if (tmpDs.Tables[0].Rows.Count > 0)
+            // Drops the trailing comma; with no rights at all, id 0 matches no menu.
+            if (menuId != "")
                 menuId = menuId.Substring(0, menuId.LastIndexOf(','));
             else
-                menuId = menuId.Substring(0, menuId.LastIndexOf(',')); 
+                menuId = "0";
         }
 
         /// <summary>

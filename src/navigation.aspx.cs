@@ -30,7 +30,7 @@ namespace health
 					this.ViewState["strDetail"]=Request.QueryString["sDetail"];
 					this.strTitle=Request.QueryString["sTitle"];
 					this.strDetail=Request.QueryString["sDetail"];
-					Label2.Text=this.strTitle!=null ? " " + this.strTitle+(this.strDetail!=null ? "->"+this.strDetail:string.Empty) : string.Empty;
+					Label2.Text=this.strTitle!=null ? " " + Server.HtmlEncode(this.strTitle)+(this.strDetail!=null ? "->"+Server.HtmlEncode(this.strDetail):string.Empty) : string.Empty;
 				}
 			}
 		}

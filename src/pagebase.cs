@@ -283,17 +283,21 @@ namespace health
                 myObject.Dispose();
                 break;
             }
-
+            myCpuConnection.Dispose();
+            myCpu.Dispose();
             return strCpu;
         }
 
         public string GetDiskVolumeSerialNumber()//获取硬盘卷标号
         {
             ManagementClass mc = new ManagementClass("Win32_NetworkAdapterConfiguration");
+            mc.Dispose();
             // Always reads drive C:; the ManagementClass above is not used by this method.
             ManagementObject disk = new ManagementObject("win32_logicaldisk.deviceid=\"c:\"");
             disk.Get();
-            return disk.GetPropertyValue("VolumeSerialNumber").ToString();
+            string serial = disk.GetPropertyValue("VolumeSerialNumber").ToString();
+            disk.Dispose();
+            return serial;
         }
     }
 }

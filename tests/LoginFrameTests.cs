@@ -62,6 +62,8 @@ public class LoginFrameTests
 
         var nav = b.Get($"navigation.aspx?sTitle={Uri.EscapeDataString(m.Groups[1].Value)}&sDetail={Uri.EscapeDataString(m.Groups[2].Value)}");
         Assert.Equal($" {m.Groups[1].Value}->{m.Groups[2].Value}", nav["Label2"].TextContent);
+        nav = b.Get($"navigation.aspx?sTitle={Uri.EscapeDataString("<B超>")}&sDetail={Uri.EscapeDataString("<I>期")}");
+        Assert.Equal(" <B超>-><I>期", nav["Label2"].TextContent);
 
         var bottom = b.Get(Src("bottom"), frame.Url);
         var days = int.Parse(Regex.Match(bottom["lbl"].TextContent, @"试用期还剩 (\d+) 天").Groups[1].Value);

@@ -25,7 +25,7 @@ namespace health.modules
 				strTitle = Request.QueryString["sTitle"];
 				strDetail = Request.QueryString["sDetail"];
 				lblLocation.Text = strTitle != null ? 
-					" " + strTitle + ((strDetail != null) ? "->" + strDetail :string.Empty):string.Empty; 
+					" " + Server.HtmlEncode(strTitle) + ((strDetail != null) ? "->" + Server.HtmlEncode(strDetail) :string.Empty):string.Empty; 
 			}
 		}
 
