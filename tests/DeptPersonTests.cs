@@ -93,7 +93,8 @@ public class DeptPersonTests
         Assert.Null(Node(tree, sub).a);
         Assert.DoesNotContain(".", Node(tree, moved).index);
 
-        // delete needs a selection; then it takes the sub-departments and their employees
+        // modify and delete need a selection; delete takes the sub-departments and their employees
+        Assert.Contains("请选择一个部门", b.Post(tree, "btnModify").Html);
         Assert.Contains("请选择一个部门", b.Post(tree, "btnDelete").Html);
         string child = Uniq("部");
         AddDept(b, child, moved);
@@ -109,12 +110,13 @@ public class DeptPersonTests
     public void PickerReturnsTheChosenDepartment()
     {
         var (b, _) = Browser.Login();
-        string name = Uniq("部");
+        string name = Uniq("O'部");
         string id = AddDept(b, name);
         var picker = b.Get("aspx/sys/department_tree.aspx");
-        string index = Regex.Match(picker.Html, @"'([\d.]+)'\)"">" + name + "<").Groups[1].Value;
-        var done = b.Post(picker, "Button1", new() { ["tvDepart_sel"] = index });
-        Assert.Contains($"ret.ID='{id}';ret.Name='{name}'", done.Html);
+        var a = picker.Doc.QuerySelectorAll("#tvDepart a").First(x => x.TextContent == name);
+        var done = b.Post(picker, "Button1", new() { ["tvDepart_sel"] = Regex.Match(a.GetAttribute("onclick"), @"'([\d.]+)'\)").Groups[1].Value });
+        var ret = Regex.Match(done.Html, @"ret\.ID='(\d*)';ret\.Name='((?:[^'\\]|\\.)*)';");
+        Assert.Equal((id, name), (ret.Groups[1].Value, Regex.Unescape(ret.Groups[2].Value)));
         Assert.Contains("ret.ID='';ret.Name=''", b.Post(picker, "btn_cancel").Html);
     }
 
@@ -144,8 +146,11 @@ public class DeptPersonTests
         Assert.Equal(5, Names(page1).Length);
         Assert.Single(Names(b.Post(page1, "Pager1_btnNextPage")));
 
+        Assert.Equal("<B超>室", b.Get($"aspx/dangan/person_grid.aspx?deptid={deptId}&deptname={Uri.EscapeDataString("<B超>室")}")["lb"].TextContent);
+
         var export = b.Post(list, "btn_out");
         Assert.Contains("人员健康信息", export.Text);
+        Assert.Equal("<B超>表", b.Get("aspx/ExpExcel.aspx?Tit=" + Uri.EscapeDataString("<B超>表"))["lblTit"].TextContent);
         Assert.Contains(names[5], export.Text);
         var xls = b.Raw("aspx/ExpExcel.aspx?Tit=x");
         Assert.Equal("application/vnd.ms-excel", xls.Content.Headers.ContentType.MediaType);
@@ -189,6 +194,12 @@ public class DeptPersonTests
 
         Assert.Contains("保存成功", b.Post(edit, "btn_save", new() { ["tb_user_name"] = name + "改" }).Html);
         Assert.Equal(name + "改", PersonForm(b, uid)["tb_user_name"].GetAttribute("value"));
+
+        // after a new number is saved, the next save still updates the same employee
+        string uid2 = Uniq("p");
+        var renumbered = b.Post(edit, "btn_save", new() { ["tb_user_id"] = uid2 });
+        Assert.Contains("保存成功", b.Post(renumbered, "btn_save", new() { ["tb_user_name"] = name + "再改" }).Html);
+        Assert.Equal(name + "再改", PersonForm(b, uid2)["tb_user_name"].GetAttribute("value"));
     }
 
     [Fact]

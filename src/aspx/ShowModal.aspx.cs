@@ -18,7 +18,7 @@ namespace health.aspx
 
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
-			url=Request.QueryString["url"].ToString();
+			url=Request.QueryString["url"] ?? string.Empty;
 			url=url.Replace("~","&");
 			if (Session["title"]!=null)
 				title=Session["title"].ToString();

@@ -54,7 +54,7 @@ namespace health.aspx
 					infoLabel.Text="请选择一条记录!";
 				else
 				{
-					string tp=Server.MapPath("../../BAK/"+pathTextBox.Value+ ".bak");
+					string tp=Server.MapPath("../../BAK/"+Path.GetFileName(pathTextBox.Value)+ ".bak");
 					if (System.IO.File.Exists(tp)) 
 					{
 						try
@@ -112,7 +112,7 @@ namespace health.aspx
 
 		protected void backupButton_Click(object sender, System.EventArgs e)
 		{
-			string path=this.Page.MapPath("../../BAK/"+pathTextBox.Value+ ".bak");
+			string path=this.Page.MapPath("../../BAK/"+Path.GetFileName(pathTextBox.Value)+ ".bak");
 			string dbname=DBname;
 			string cmd="use master;";
 			cmd+="backup database @dbname to disk = @path;";
@@ -140,7 +140,7 @@ namespace health.aspx
 
 		protected void restoreButton_Click(object sender, System.EventArgs e)
 		{
-			string path=this.Page.MapPath("../../BAK/"+pathTextBox.Value+ ".bak");
+			string path=this.Page.MapPath("../../BAK/"+Path.GetFileName(pathTextBox.Value)+ ".bak");
 			string dbname=DBname;
 			string cmd="use master;";
 			cmd+="restore database @dbname from disk = @path;";
@@ -177,10 +177,10 @@ namespace health.aspx
 			string strDBName=DBName;
 			string strSql=string.Empty;
 			string strSPID=string.Empty;
+			SqlConnection Conn = new SqlConnection();
+			SqlConnection Conn2 = new SqlConnection();
 			try
 			{
-				SqlConnection Conn = new SqlConnection();
-				SqlConnection Conn2 = new SqlConnection();
 				Conn.ConnectionString=this.tmpConnectionString;
 				Conn2.ConnectionString=this.tmpConnectionString;
 
@@ -201,13 +201,15 @@ namespace health.aspx
 					Cmd2.ExecuteNonQuery();
 				}
 				Dr.Close();
-
-				Conn.Close();
-				Conn2.Close();
 			}
 			catch(Exception ex)
 			{
 				this.infoLabel.Text=ex.ToString();
+			}
+			finally
+			{
+				Conn.Close();
+				Conn2.Close();
 			}
 		}
 

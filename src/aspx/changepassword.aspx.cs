@@ -94,7 +94,7 @@ namespace health.aspx
 				}
 				catch
 				{
-					ShowMessage("旧密码输入错误!");
+					ShowMessage("修改失败!");
 				}	
 				//跳转
 				if(sflag=="1")

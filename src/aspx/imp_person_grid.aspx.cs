@@ -49,7 +49,7 @@ namespace health.aspx
 			}
 			
 			//避免文件名重复的情况
-			string newfilename=System.DateTime.Now.ToString("yyyyMMddhhmmss");
+			string newfilename=System.DateTime.Now.ToString("yyyyMMddHHmmss");
 			string filepath=Server.MapPath("../../upfile/")+newfilename+filename;	//上传excel文件
 			try
 			{
@@ -65,7 +65,7 @@ namespace health.aspx
 			#region "读取Excel数据，保存到数据库"
 			try
 			{
-				string connectionString="Provider = Microsoft.Jet.OLEDB.4.0 ; Data Source = '"+filepath+"';Extended Properties='Excel 8.0;HDR=Yes;IMEX=1;'";
+				string connectionString="Provider = Microsoft.Jet.OLEDB.4.0 ; Data Source = '"+filepath.Replace("'","''")+"';Extended Properties='Excel 8.0;HDR=Yes;IMEX=1;'";
 				//连接Excel作为数据源的连接对象
 				OleDbConnection excelConnection = new OleDbConnection( connectionString );
 				OleDbDataAdapter excelCommand = new OleDbDataAdapter("select * from [Sheet1$]",excelConnection);

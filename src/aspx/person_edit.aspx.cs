@@ -346,6 +346,7 @@ namespace health.aspx
                 {
                     con.executesql(sqlstr);
                     ShowMessage("保存成功!");
+                    id = user_id;
                 }
                 catch
                 {

@@ -149,14 +149,14 @@ namespace health.aspx
 					hd_deptid.Value=deptid;
 					hd_deptname.Value=deptname;
 				}
-				lb.Text=deptname;
+				lb.Text=Server.HtmlEncode(deptname);
 				tj=Request.Params["tj"];
 				txtvalue=Request.Params["value"];
 
                 if (txtvalue != "" && txtvalue != null)
                 {
                     tb_value.Text = txtvalue;
-                    ddl_tj.SelectedValue = tj;
+                    if (ddl_tj.Items.FindByValue(tj) != null) ddl_tj.SelectedValue = tj;
                 }
 				this.ViewState["SortOrder"]="ID";
 				this.ViewState["OrderDire"]="Desc";
@@ -256,6 +256,7 @@ namespace health.aspx
 		{
 			str=FormatIdList(str);
 			string strupdate=" begin tran delete from t_system_user where user_id<>'admin' and user_id in ("+str+") " +
+				" if(@@ERROR<>0) begin rollback tran return end " +
 				" delete from t_check_info where user_id in ("+str+") " +
                 " if(@@ERROR<>0) begin rollback tran return end commit tran ";
 			try
@@ -309,7 +310,7 @@ namespace health.aspx
 			}
 			catch
 			{
-                ShowMessage("没有相关数据!");
+                ShowMessage("查询出错，请重试！");
 				return;
 			}
 			
@@ -337,7 +338,7 @@ namespace health.aspx
 				string url="dangan/person_edit.aspx";
 				e.Row.Attributes.Add("ondblclick","OnRowClickRefresh('"+url+"','"+id+"')");
 				DataRowView dv=(DataRowView) e.Row.DataItem;
-				e.Row.Cells[9].Text=SubStr(dv["健康状况"].ToString(),15);
+				e.Row.Cells[9].Text=Server.HtmlEncode(SubStr(dv["健康状况"].ToString(),15));
 			}
 		}
 

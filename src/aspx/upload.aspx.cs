@@ -208,7 +208,7 @@ namespace health.aspx
         public string getpath(object file)
         {
             string sqlpath = "";
-            sqlpath = "../xmfjxz.aspx?file=../upfile/" + System.Convert.ToString(file);
+            sqlpath = "../xmfjxz.aspx?file=../upfile/" + HttpUtility.UrlEncode(System.Convert.ToString(file));
             return sqlpath;
         }
 
@@ -351,7 +351,7 @@ namespace health.aspx
                         return;
                     }
                     //建立Excel对象，操作Excel文件
-                    string connStr = "Provider = Microsoft.Jet.OLEDB.4.0 ; Data Source = '" + filenamepath +
+                    string connStr = "Provider = Microsoft.Jet.OLEDB.4.0 ; Data Source = '" + filenamepath.Replace("'", "''") +
                         "';Extended Properties='Excel 8.0;HDR=Yes;IMEX=1;'";
 
                     OleDbConnection conn = new OleDbConnection(connStr);

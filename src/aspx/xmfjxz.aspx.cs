@@ -18,7 +18,7 @@ namespace health.aspx
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 			// 在此处放置用户代码以初始化页面
-			string filename=Page.MapPath(Request.QueryString["file"]); 
+			string filename=Page.MapPath("../upfile/"+Path.GetFileName(Request.QueryString["file"])); 
 			FileDownload(filename);
 
 		}

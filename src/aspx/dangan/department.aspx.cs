@@ -157,6 +157,7 @@ namespace health.aspx.dangan
 
             try
             {
+                sid = "";
                 allid(id);
                 if (sid == "")
                 {
@@ -167,7 +168,7 @@ namespace health.aspx.dangan
                     sid = sid + "," + id;
                 }
                 sql = "delete from t_system_department where id in (" + sid + ") " 
-                    + " delete from t_check_info where user_id in (select user_id from t_system_user where dept_id in (" + sid + ")) " 
+                    + " delete from t_check_info where user_id in (select user_id from t_system_user where user_id<>'admin' and dept_id in (" + sid + ")) " 
                     + " delete from t_system_user where user_id<>'admin' and dept_id in (" + sid + ") ";
                 con.executesql(sql);
                 msg = "alert('删除成功!');window.location=window.location.href;window.parent.person.location.href='person_grid.aspx';";
@@ -181,6 +182,11 @@ namespace health.aspx.dangan
         #region 修改
         protected void btnModify_Click(object sender, System.EventArgs e)
         {
+            if (tvDept.SelectedNodeIndex == string.Empty)
+            {
+                msg = "alert('请选择一个部门！')";
+                return;
+            }
             string sid = tvDept.GetNodeFromIndex(tvDept.SelectedNodeIndex).NodeData;
             url = "../showModal.aspx?url=dangan/department_edit.aspx?action=modi~id=" + sid + "~title=部门信息";
         }
