@@ -65,6 +65,7 @@ public class CheckTests
         Assert.Equal("r1", Grid(Items(b, renamed)).Single().item);
 
         Assert.Contains("请选择一个类型", b.Post(p, "btnDelete").Html);
+        Assert.Contains("请选择一个类型", b.Post(p, "btn_save", new() { ["tb_info_type"] = renamed }).Html);
         Assert.Contains("删除成功", b.Post(p, "btnDelete", new() { ["tvBase"] = TreeIndex(p, renamed) }).Html);
         Assert.DoesNotContain(renamed, b.Get("aspx/sys/typeinfo.aspx")["tvBase"].TextContent);
         Assert.Empty(Rows(Items(b, renamed)));
@@ -101,6 +102,7 @@ public class CheckTests
             AddItem(b, type, name, sort);
         var p = Items(b, type);
         Assert.Equal(type, p["lblShowMsg"].TextContent);
+        Assert.Equal("<B超>", Items(b, "<B超>")["lblShowMsg"].TextContent);
         Assert.Contains("ShowModal('../showModal.aspx?url=sys/fieldinfo_edit.aspx?id=~typeid=" + type + "')", b.Post(p, "Pager1_btn_add").Html);
 
         var found = b.Post(p, "Button1", new() { ["ddl_tj"] = "item_name", ["tb_value"] = "血" });
@@ -211,9 +213,10 @@ public class CheckTests
 
         p = b.Get("aspx/dangan/check_edit.aspx?id=" + Key(row));
         Assert.Equal((date, "v2", "v3", ""), (p["tb_check_date"].GetAttribute("value"), p["r2"].GetAttribute("value"), p["r3"].GetAttribute("value"), p["r1"].GetAttribute("value")));
-        Assert.Contains("更新成功", b.Post(p, "btn_save", Form(p, new() { ["hd"] = "w1;w3;v2", ["tb_result"] = "正常" })).Html);
+        Assert.Contains("更新成功", b.Post(p, "btn_save", Form(p, new() { ["hd"] = "5'10;w3;v2", ["tb_result"] = "<B超>未见异常" })).Html);
         p = b.Get("aspx/dangan/check_edit.aspx?id=" + Key(row));
-        Assert.Equal(("w1", "v2", "w3", "正常"), (p["r1"].GetAttribute("value"), p["r2"].GetAttribute("value"), p["r3"].GetAttribute("value"), p["tb_result"].TextContent.Trim()));
+        Assert.Equal(("5'10", "v2", "w3", "<B超>未见异常"), (p["r1"].GetAttribute("value"), p["r2"].GetAttribute("value"), p["r3"].GetAttribute("value"), p["tb_result"].TextContent.Trim()));
+        Assert.Equal("<B超>未见异常", Rows(b.Post(list, "Button1", new() { ["ddl_tj"] = "check_type", ["tb_value"] = type })).Single().Children[6].TextContent);
 
         // a form opened for no one finds the employee number for a typed name
         p = b.Get("aspx/dangan/check_edit.aspx?id=&userid=");

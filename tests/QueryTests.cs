@@ -35,7 +35,7 @@ public sealed class QueryData
         for (int i = 0; i < 6; i++) AddCheck(b, E1, $"{2019 + i}-05-01", r1[i], i == 4 ? "偏高" : "正常");
         AddCheck(b, E2, "2023-06-01", "5.2", "正常");
         AddCheck(b, E2, "2024-06-01", "3.0", "偏低");
-        AddCheck(b, E3, "2024-07-01", "8", "正常");
+        AddCheck(b, E3, "2024-07-01", "8", "5'10");
     }
 
     public static string DeptIdOf(Browser b, string name) =>
@@ -120,6 +120,8 @@ public class QueryTests(QueryData d) : IClassFixture<QueryData>
         Assert.Equal(new[] { "6.8" }, Column(r, 3));
         r = Search(b, r, cols, new() { ["ddl_dept"] = "", ["tb_value"] = "", ["tb_check_date"] = "2024-01-01", ["tb_check_date_to"] = "2024-12-31" });
         Assert.Equal(new[] { "3.0", "7.5", "8" }, Column(r, 3).Order());
+        r = Search(b, r, cols, new() { ["tb_check_date"] = "2024-06-01", ["tb_check_date_to"] = "2024-07-01" });
+        Assert.Equal(new[] { "3.0", "8" }, Column(r, 3).Order());
     }
 
     [Fact]
@@ -155,6 +157,12 @@ public class QueryTests(QueryData d) : IClassFixture<QueryData>
         Assert.Equal(row[1], rec["tb_user_id"].GetAttribute("value"));
         Assert.Equal(row[2], rec["r1"].GetAttribute("value"));
         Assert.Equal(d.Type, rec.Doc.QuerySelector("#ddl_check_type option[selected]").TextContent);
+
+        // E3's record shows its value as stored, and keeps its own items through a post-back after another record was opened
+        var e3 = Open(b, Search(b, b.Post(WithType(b), "ddl_field1", new() { ["ddl_field1"] = "u.user_id" }), "u.user_id 工号", new() { ["tb_value1"] = d.E3 }), 0);
+        Assert.Equal("5'10", e3["r2"].GetAttribute("value"));
+        Open(b, r, 0);
+        Assert.Equal("5'10", b.Post(e3, "btn_print")["r2"].GetAttribute("value"));
 
         r = b.Post(b.Get("aspx/dangan/jkcx.aspx"), "ddl_field1", new() { ["ddl_field1"] = "u.user_id" });
         r = Search(b, r, "u.user_id 工号", new() { ["tb_value1"] = d.E2 });
@@ -226,6 +234,12 @@ public class QueryTests(QueryData d) : IClassFixture<QueryData>
         Assert.Equal(d.Type, rec["lb_check_type"].TextContent);
         Assert.Equal("7.5", rec["r1"].GetAttribute("value"));
         Assert.Equal("结论2024-05-01", rec["tb_result"].TextContent.Trim());
+
+        // another employee's record is not shown to him
+        var other = Browser.Login(d.E2, "p2").Item2.Doc.QuerySelectorAll("#gdv tr")[1].GetAttribute("ondblclick");
+        var foreign = b.Get("aspx/dangan/person_query_edit.aspx?id=" + Regex.Match(other, @"'(\d+)'\)").Groups[1].Value);
+        Assert.Equal("", foreign["lb_user_id"].TextContent);
+        Assert.Null(foreign["r1"]);
 
         Assert.Contains("changepassword.aspx", r["btnRePwd"].GetAttribute("onclick"));
         var login = b.Post(r, "btnReLogin");

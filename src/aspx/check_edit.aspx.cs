@@ -177,14 +177,14 @@ namespace health.aspx
 					items=dr["item"].ToString();
 					itemnames=dr["item_name"].ToString();
 					itemvalue=dtable.Rows[0][items].ToString();
-					strRows=strRows +"<TR height='25'><TD class='sys_grid_cell_label' style=\"width: 20%;\" height='25'>&nbsp;&nbsp;"+itemnames+"</TD><TD class='sys_grid_cell' style=\"width:'30%';\" height='25'><INPUT class='sys_editbox' id='"+items+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+itemvalue+"'></TD>";
+					strRows=strRows +"<TR height='25'><TD class='sys_grid_cell_label' style=\"width: 20%;\" height='25'>&nbsp;&nbsp;"+HttpUtility.HtmlEncode(itemnames)+"</TD><TD class='sys_grid_cell' style=\"width:'30%';\" height='25'><INPUT class='sys_editbox' id='"+items+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+HttpUtility.HtmlEncode(itemvalue)+"'></TD>";
 				}
 				if(dr.Read()) 
 				{
 					items=dr["item"].ToString();
 					itemnames=dr["item_name"].ToString();
 					itemvalue=dtable.Rows[0][items].ToString();
-					strRows=strRows +"<TD class='sys_grid_cell_label' style=\"width:20%;\" >&nbsp;&nbsp;"+itemnames+"</TD><TD class='sys_grid_cell' width='30%'><INPUT class='sys_editbox' id='"+items+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+itemvalue+"' ></TD></TR>";
+					strRows=strRows +"<TD class='sys_grid_cell_label' style=\"width:20%;\" >&nbsp;&nbsp;"+HttpUtility.HtmlEncode(itemnames)+"</TD><TD class='sys_grid_cell' width='30%'><INPUT class='sys_editbox' id='"+items+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+HttpUtility.HtmlEncode(itemvalue)+"' ></TD></TR>";
 				}
 				else 
 				{
@@ -228,13 +228,13 @@ namespace health.aspx
 				{
 					items=dr["item"].ToString();
 					itemnames=dr["item_name"].ToString();
-					strRows=strRows +"<TR height='25'><TD class='sys_grid_cell_label' style=\"width: 20%;\" height='25'>&nbsp;&nbsp;"+itemnames+"</TD><TD class='sys_grid_cell' style=\"width:'30%';\" height='25'><INPUT class='sys_editbox' id='"+items+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+itemvalue+"'></TD>";
+					strRows=strRows +"<TR height='25'><TD class='sys_grid_cell_label' style=\"width: 20%;\" height='25'>&nbsp;&nbsp;"+HttpUtility.HtmlEncode(itemnames)+"</TD><TD class='sys_grid_cell' style=\"width:'30%';\" height='25'><INPUT class='sys_editbox' id='"+items+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+HttpUtility.HtmlEncode(itemvalue)+"'></TD>";
 				}
 				if(dr.Read()) 
 				{
 					items=dr["item"].ToString();
 					itemnames=dr["item_name"].ToString();
-					strRows=strRows +"<TD class='sys_grid_cell_label' style=\"width:'20%';\" >&nbsp;&nbsp;"+itemnames+"</TD><TD class='sys_grid_cell' width='30%'><INPUT class='sys_editbox' id='"+items+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+itemvalue+"' ></TD></TR>";
+					strRows=strRows +"<TD class='sys_grid_cell_label' style=\"width:'20%';\" >&nbsp;&nbsp;"+HttpUtility.HtmlEncode(itemnames)+"</TD><TD class='sys_grid_cell' width='30%'><INPUT class='sys_editbox' id='"+items+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+HttpUtility.HtmlEncode(itemvalue)+"' ></TD></TR>";
 				}
 				else 
 				{

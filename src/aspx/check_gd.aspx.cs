@@ -123,7 +123,7 @@ namespace health.aspx
 					if(txtvalue!="" && txtvalue!=null)
 					{
 						tb_value.Text=txtvalue;
-						ddl_tj.SelectedValue=tj;
+						if(ddl_tj.Items.FindByValue(tj)!=null) ddl_tj.SelectedValue=tj;
 					}
 					this.ViewState["SortOrder"]="ID";
 					this.ViewState["OrderDire"]="Desc";
@@ -316,7 +316,7 @@ namespace health.aspx
 								e.Row.Attributes.Add("ondblclick","OnRowClickRefresh('"+spage+"','"+str+"')");
 				System.Data.DataRowView dr=(System.Data.DataRowView)e.Row.DataItem;
 					
-				e.Row.Cells[6].Text=this.SubStr(dr["RESULT"].ToString(),15);	
+				e.Row.Cells[6].Text=HttpUtility.HtmlEncode(this.SubStr(dr["RESULT"].ToString(),15));	
 			}
 		}
 		public string SubStr(string sString,int nLeng)

@@ -240,9 +240,9 @@ namespace health.aspx
                         else
                         {
                             str += "<TD></TD>";
-                            str += "</TR>";
                         }
                     }
+                    str += "</TR>";
                 }
                 rows = str;
                 dr.Close();
@@ -291,7 +291,7 @@ namespace health.aspx
                 }
             }
             if (tb_check_date.Value != "") tj += "and convert(varchar,check_date,121)>=convert(varchar,'" + tb_check_date.Value.Replace("'", "''") + "',121)";
-            if (tb_check_date_to.Value != "") tj += "and convert(varchar,check_date,121)<=convert(varchar,'" + tb_check_date_to.Value.Replace("'", "''") + "',121)";
+            if (tb_check_date_to.Value != "") tj += "and convert(varchar(10),check_date,121)<=convert(varchar,'" + tb_check_date_to.Value.Replace("'", "''") + "',121)";
             
 
             
@@ -327,9 +327,11 @@ namespace health.aspx
 
             
             
-            if (hd_ck.Value != "")
+            foreach (string col in hd_ck.Value.Split(','))
             {
-                strcase += hd_ck.Value;
+                // 只取页面列出的字段: 员工字段、体检字段和检查项目 r1…
+                if (System.Text.RegularExpressions.Regex.IsMatch(col, @"^(u\.(user_id|user_name|sex|work_type|birth_date|dept_id|job_date|blood|health)|p\.(check_date|report_date|DOCTOR|result)|r\d+) as \w+$"))
+                    strcase += "," + col;
             }
             if (ddl_pro_property.SelectedValue == "")
             {
@@ -349,7 +351,7 @@ namespace health.aspx
             }
             catch
             {
-                ShowMessage("没有相关数据!");
+                ShowMessage("查询出错，请重试！");
                 return;
             }
             if (this.ViewState["SortOrder"] != null && dv.Table.Columns.Contains((string)this.ViewState["SortOrder"]))

@@ -88,7 +88,17 @@ namespace health.aspx
 				ViewState["allfield"]=value;
 			}
 		}
-		public static string rows="";
+		public string rows
+		{
+			get
+			{
+				return Convert.ToString(ViewState["rows"]);
+			}
+			set
+			{
+				ViewState["rows"]=value;
+			}
+		}
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
 			Session["title"]="体检信息";
@@ -210,14 +220,14 @@ namespace health.aspx
                     paraname=dr["item_name"].ToString();
 					
 					paravalue=dtable.Rows[0][para].ToString();
-                    body=body+"<TR height='25'><TD class='sys_grid_cell_label' style=\"width: 20%;\" height='25'>&nbsp;&nbsp;"+paraname+"</TD><TD class='sys_grid_cell' style=\"width:'30%';\" height='25'><INPUT class='sys_editbox' id='"+para+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+paravalue+"'></TD>";
+                    body=body+"<TR height='25'><TD class='sys_grid_cell_label' style=\"width: 20%;\" height='25'>&nbsp;&nbsp;"+HttpUtility.HtmlEncode(paraname)+"</TD><TD class='sys_grid_cell' style=\"width:'30%';\" height='25'><INPUT class='sys_editbox' id='"+para+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+HttpUtility.HtmlEncode(paravalue)+"'></TD>";
 				}
 				if(dr.Read())
 				{
 					para=dr["item"].ToString();
                     paraname=dr["item_name"].ToString();
 					paravalue=dtable.Rows[0][para].ToString();
-                    body=body+"<TD class='sys_grid_cell_label' style=\"width:20%;\" >&nbsp;&nbsp;"+paraname+"</TD><TD class='sys_grid_cell' width='30%'><INPUT class='sys_editbox' id='"+para+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+paravalue+"' ></TD></TR>";
+                    body=body+"<TD class='sys_grid_cell_label' style=\"width:20%;\" >&nbsp;&nbsp;"+HttpUtility.HtmlEncode(paraname)+"</TD><TD class='sys_grid_cell' width='30%'><INPUT class='sys_editbox' id='"+para+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+HttpUtility.HtmlEncode(paravalue)+"' ></TD></TR>";
 					
 				}
 				else
@@ -251,7 +261,7 @@ namespace health.aspx
                     paraname=dr["item_name"].ToString();
 					
 					paravalue="";
-					body=body+"<TR height='25'><TD class='sys_grid_cell_label' style=\"width: 20%;\" height='25'>&nbsp;&nbsp;"+paraname+"</TD><TD class='sys_grid_cell' style=\"width:'30%';\" height='25'><INPUT class='sys_editbox' id='"+para+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+paravalue+"'></TD>";
+					body=body+"<TR height='25'><TD class='sys_grid_cell_label' style=\"width: 20%;\" height='25'>&nbsp;&nbsp;"+HttpUtility.HtmlEncode(paraname)+"</TD><TD class='sys_grid_cell' style=\"width:'30%';\" height='25'><INPUT class='sys_editbox' id='"+para+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+HttpUtility.HtmlEncode(paravalue)+"'></TD>";
 
 				}
 				if(dr.Read())
@@ -259,7 +269,7 @@ namespace health.aspx
 					para=dr["item"].ToString();
                     paraname=dr["item_name"].ToString();
 					paravalue="";
-					body=body+"<TD class='sys_grid_cell_label' style=\"width:'20%';\" >&nbsp;&nbsp;"+paraname+"</TD><TD class='sys_grid_cell' width='30%'><INPUT class='sys_editbox' id='"+para+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+paravalue+"' ></TD></TR>";
+					body=body+"<TD class='sys_grid_cell_label' style=\"width:'20%';\" >&nbsp;&nbsp;"+HttpUtility.HtmlEncode(paraname)+"</TD><TD class='sys_grid_cell' width='30%'><INPUT class='sys_editbox' id='"+para+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+HttpUtility.HtmlEncode(paravalue)+"' ></TD></TR>";
 				}
 				else
 				{

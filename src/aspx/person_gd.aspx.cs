@@ -129,7 +129,7 @@ namespace health.aspx
                 if (txtvalue != "" && txtvalue != null)
                 {
                     tb_value.Text = txtvalue;
-                    ddl_tj.SelectedValue = tj;
+                    if (ddl_tj.Items.FindByValue(tj) != null) ddl_tj.SelectedValue = tj;
                 }
 
                 // Default sort is by ID ascending; the sort handler toggles and relies on these
@@ -199,7 +199,7 @@ namespace health.aspx
             }
             catch
             {
-                ShowMessage("没有相关数据!");
+                ShowMessage("查询出错，请重试！");
                 return;
             }
 

@@ -73,7 +73,8 @@ namespace health.aspx{
 			string sql;string user_id="";string check_date="";string type="";
 			sql="select * from t_check_info where id="+sqlnum(id);		
 			SqlDataReader dr=con.getdatareader(sql);
-			if(dr.Read())
+			// 只显示本人的体检记录
+			if(dr.Read() && string.Equals(dr["user_id"].ToString(),per.Userid,StringComparison.OrdinalIgnoreCase))
 			{
 				user_id=dr["user_id"].ToString();
 				check_date=dr["check_date"].ToString();
@@ -143,6 +144,7 @@ namespace health.aspx{
 				{
 					dr.Close();
 					con.sqlcon.Close();
+					ShowMessage("查询出错，请重试！");
 				}
 			}
 			this.rows=sqlstr;

@@ -99,7 +99,8 @@ namespace health.aspx
             sql = "select i.*,u.user_name from t_check_info i,t_system_user u where i.user_id=u.user_id and i.id='" + id.Replace("'", "''") + "'";
             SqlDataReader dr = con.getdatareader(sql);
 
-            if (dr.Read())
+            // 只显示本人的体检记录
+            if (dr.Read() && string.Equals(dr["user_id"].ToString(), per.Userid, StringComparison.OrdinalIgnoreCase))
             {
                 user_id = dr["user_id"].ToString();
                 check_date = dr["check_date"].ToString();
@@ -182,6 +183,7 @@ namespace health.aspx
                 {
                     sqldr.Close();
                     con.sqlcon.Close();
+                    ShowMessage("查询出错，请重试！");
                 }
             }
 

@@ -367,7 +367,7 @@ namespace health.aspx
                 e.Row.Attributes.Add("ondblclick", "OnRowClickRefresh('" + strUrl + "','" + strKeyValue + "')");
 
                 DataRowView rowview = (DataRowView)e.Row.DataItem;
-                e.Row.Cells[5].Text =SubStr(rowview["RESULT"].ToString(),15);
+                e.Row.Cells[5].Text =HttpUtility.HtmlEncode(SubStr(rowview["RESULT"].ToString(),15));
             }
         }
 
