@@ -42,6 +42,7 @@ public class SystemTests
         var p = b.Get(link.GetAttribute("href"), list.Url);
         Assert.Contains("roleusers.aspx?id=" + id, p.Url.ToString());
         Assert.Equal(role, p["lblGroupName"].TextContent);
+        Assert.Equal("<B超>组", b.Get("aspx/sys/roleusers.aspx?id=" + id + "&name=" + Esc("<B超>组"))["lblGroupName"].TextContent);
         Assert.Empty(Names(p, "gv_groupuser"));
 
         p = b.Post(p, "btnQuery", new() { ["dropListChoosing"] = "p.user_id", ["txtChoosing"] = "admin" });
@@ -83,6 +84,7 @@ public class SystemTests
         Assert.Empty(Names(b.Get("aspx/sys/baseinfo.aspx?typeId=" + Esc(type)), "gdv"));
         p = b.Post(p, "btn_add", new() { ["tb_info_type"] = type });
         Assert.Contains("alert('该类型已经存在!')", p.Html);
+        Assert.Contains("alert('请选择一个类型!')", b.Post(p, "btn_save", new() { ["tvBase"] = "", ["tb_info_type"] = renamed }).Html);
 
         p = b.Post(p, "btn_save", new() { ["tvBase"] = NodeIndex(p, type), ["tb_info_type"] = renamed });
         Assert.Contains("alert('修改成功!')", p.Html);
@@ -106,7 +108,7 @@ public class SystemTests
     public void BaseInfoEntriesAreAddedModifiedSearchedAndDeleted()
     {
         var (b, _) = Browser.Login();
-        string type = Unique("类型"), name = Unique("名称"), other = Unique("其他");
+        string type = Unique("类型"), name = Unique("名称"), other = Unique("其他"), third = Unique("再存");
         var p = b.Get("aspx/sys/baseinfo_modify.aspx");
         p = b.Post(p, "bnt_Save", new() { ["tb_info_name"] = name });
         Assert.Contains("alert('请输入信息类型!')", p.Html);
@@ -116,6 +118,9 @@ public class SystemTests
 
         string id = AddEntry(b, type, name);
         AddEntry(b, type, other);
+        // a new entry saved again on its page: the second save updates it
+        p = b.Post(b.Get("aspx/sys/baseinfo_modify.aspx?typeid=" + Esc(type)), "bnt_Save", new() { ["tb_info_name"] = third });
+        Assert.Contains("alert('保存成功!')", b.Post(p, "bnt_Save", new() { ["tb_info_name"] = third + "改" }).Html);
         p = b.Get("aspx/sys/baseinfo_modify.aspx?typeid=" + Esc(type));
         p = b.Post(p, "bnt_Save", new() { ["tb_info_name"] = name });
         Assert.Contains("alert('该名称已存在！')", p.Html);
@@ -138,7 +143,7 @@ public class SystemTests
 
         p = b.Post(p, "Pager1_btn_del", new() { ["hd"] = id });
         Assert.Contains("alert('删除成功!')", p.Html);
-        Assert.Equal(new[] { other }, Names(b.Get("aspx/sys/baseinfo.aspx?typeId=" + Esc(type)), "gdv"));
+        Assert.Equal(new[] { other, third + "改" }.Order(), Names(b.Get("aspx/sys/baseinfo.aspx?typeId=" + Esc(type)), "gdv").Order());
     }
 
     [Fact]

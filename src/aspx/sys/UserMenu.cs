@@ -174,18 +174,17 @@ namespace health.aspx.sys
 			strUserKey = SqlQuote(strUserKey);
 			App = SqlQuote(App);
 			string sqlstr="";
-			// Each flag is the personal value OR'd bitwise with the sum of that flag over the
-			// role-rights rows of the user's roles, e.g. 1 | 2 = 3. A menu with no personal row
-			// gets NULL from the subquery, and NULL | x is NULL.
+			// Each flag is the personal value (0 without a personal row) OR'd bitwise with the sum
+			// of that flag over the role-rights rows of the user's roles for the menu, e.g. 1 | 2 = 3.
 			if (rbtnAllRight.Checked==true)
 			{
 				
-			    sqlstr= "select id,menu_name,(select if_add from t_system_user_right where user_id='" + strUserKey + "' and menu_id=m.id)|(select isnull(sum(if_add),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "')) as if_add,"
-					+"(select if_modify from t_system_user_right where user_id='" + strUserKey + "' and menu_id=m.id)|(select isnull(sum(if_modify),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "')) as if_modify,"
-					+"(select if_delete from t_system_user_right where user_id='" + strUserKey + "' and menu_id=m.id)|(select isnull(sum(if_delete),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "')) as if_delete,"
-					+"(select if_query from t_system_user_right where user_id='" + strUserKey + "' and menu_id=m.id)|(select isnull(sum(if_query),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "')) as if_query,"
-					+"(select if_print from t_system_user_right where user_id='" + strUserKey + "' and menu_id=m.id)|(select isnull(sum(if_print),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "')) as if_print,"
-					+"(select if_check from t_system_user_right where user_id='" + strUserKey + "' and menu_id=m.id)|(select isnull(sum(if_check),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "')) as if_check "
+			    sqlstr= "select id,menu_name,isnull((select if_add from t_system_user_right where user_id='" + strUserKey + "' and menu_id=m.id),0)|(select isnull(sum(if_add),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "') and menu_id=m.id) as if_add,"
+					+"isnull((select if_modify from t_system_user_right where user_id='" + strUserKey + "' and menu_id=m.id),0)|(select isnull(sum(if_modify),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "') and menu_id=m.id) as if_modify,"
+					+"isnull((select if_delete from t_system_user_right where user_id='" + strUserKey + "' and menu_id=m.id),0)|(select isnull(sum(if_delete),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "') and menu_id=m.id) as if_delete,"
+					+"isnull((select if_query from t_system_user_right where user_id='" + strUserKey + "' and menu_id=m.id),0)|(select isnull(sum(if_query),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "') and menu_id=m.id) as if_query,"
+					+"isnull((select if_print from t_system_user_right where user_id='" + strUserKey + "' and menu_id=m.id),0)|(select isnull(sum(if_print),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "') and menu_id=m.id) as if_print,"
+					+"isnull((select if_check from t_system_user_right where user_id='" + strUserKey + "' and menu_id=m.id),0)|(select isnull(sum(if_check),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "') and menu_id=m.id) as if_check "
 					+"from t_system_menu m where farther_id='" + App + "'";
 				dgrdRight.DataSource = con.getdatatable(sqlstr, "a");
 				dgrdRight.DataKeyField = "id";
@@ -193,12 +192,12 @@ namespace health.aspx.sys
 			// Role sums only; every menu under the application is listed.
 			if (rbtnGroupRight.Checked==true)
 			{
-				sqlstr= "select id,menu_name,(select isnull(sum(if_add),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "')) as if_add,"
-					+"(select isnull(sum(if_modify),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "')) as if_modify,"
-					+"(select isnull(sum(if_delete),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "')) as if_delete,"
-					+"(select isnull(sum(if_query),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "')) as if_query,"
-					+"(select isnull(sum(if_print),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "')) as if_print,"
-					+"(select isnull(sum(if_check),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "')) as if_check "
+				sqlstr= "select id,menu_name,(select isnull(sum(if_add),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "') and menu_id=m.id) as if_add,"
+					+"(select isnull(sum(if_modify),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "') and menu_id=m.id) as if_modify,"
+					+"(select isnull(sum(if_delete),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "') and menu_id=m.id) as if_delete,"
+					+"(select isnull(sum(if_query),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "') and menu_id=m.id) as if_query,"
+					+"(select isnull(sum(if_print),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "') and menu_id=m.id) as if_print,"
+					+"(select isnull(sum(if_check),0) from t_system_rose_right where rose_id in (select rose_id from t_system_rose_user where user_id='" + strUserKey + "') and menu_id=m.id) as if_check "
 					+"from t_system_menu m where farther_id='" + App + "'";
 				dgrdRight.DataSource = con.getdatatable(sqlstr, "a");
 				dgrdRight.DataKeyField = "id";

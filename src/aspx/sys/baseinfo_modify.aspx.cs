@@ -226,10 +226,9 @@ namespace health.aspx.sys
 
                     try
                     {
-                        con.executesql(sql);
+                        id = con.getdatatable(sql + " select @@IDENTITY id", "a").Rows[0]["id"].ToString();
                         ShowMessage("保存成功!");
-                        // After the first save the page stays in "new" mode with id still "0", so
-                        // a second save runs an update that matches no row.
+                        // Later saves update the new entry by its id.
                         isnew = false;
                     }
                     catch (Exception myex)

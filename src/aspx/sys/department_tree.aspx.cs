@@ -92,7 +92,7 @@ namespace health.aspx.sys
 		protected void Button1_Click(object sender, System.EventArgs e)
 		{
 			
-			msg="var ret = new Object();ret.ID='"+deptid+"';ret.Name='"+deptname+"'; window.returnValue =ret;window.close();";
+			msg="var ret = new Object();ret.ID='"+deptid+"';ret.Name='"+HttpUtility.JavaScriptStringEncode(deptname)+"'; window.returnValue =ret;window.close();";
 		}
 
 		protected void btn_cancel_Click(object sender, System.EventArgs e)

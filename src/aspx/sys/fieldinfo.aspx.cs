@@ -126,13 +126,13 @@ namespace health.aspx.sys
 				if(type_id=="")
 				  lblShowMsg.Text="";
 				else
-				   lblShowMsg.Text=type_id;
+				   lblShowMsg.Text=Server.HtmlEncode(type_id);
 					tj=Request.Params["tj"];
 					txtvalue=Request.Params["value"];
 					if(txtvalue!="" && txtvalue!=null)
 					{
 						tb_value.Text=txtvalue;
-						ddl_tj.SelectedValue=tj;
+						if(ddl_tj.Items.FindByValue(tj)!=null) ddl_tj.SelectedValue=tj;
 					}
 				this.ViewState["SortOrder"]="sort_id";
 				this.ViewState["OrderDire"]="asc";

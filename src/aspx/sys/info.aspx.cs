@@ -134,7 +134,7 @@ namespace health.aspx.sys
 			}
 			
 			sql = " insert into t_database(info_type) " +
-				"values('" + SqlText(tb_info_type.Text) + "')";
+				"values('" + SqlText(strText) + "')";
 			try
 			{
 				con.executesql(sql);
@@ -143,6 +143,7 @@ namespace health.aspx.sys
 			catch
 			{
 				msg="alert('保存失败！')";
+				return;
 			}
 
 			TreeNode tmpNode = new TreeNode();
@@ -181,6 +182,11 @@ namespace health.aspx.sys
 
 		protected void btnModify_Click(object sender, System.EventArgs e)
 		{
+			if(tvBase.SelectedNodeIndex==string.Empty)
+			{
+				msg="alert('请选择一个类型！')";
+				return;
+			}
 			string name = tvBase.GetNodeFromIndex(tvBase.SelectedNodeIndex).Text;
 			string strText = tb_info_type.Text.Trim();
 			if( strText.Length == 0 )

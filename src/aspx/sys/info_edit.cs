@@ -150,7 +150,7 @@ namespace health.aspx.sys{
 				this.sql="insert into t_database(info_type,info_name,info_desc,sort_id,info_code) values ('"+sqltext(type)+"','"+sqltext(name)+"','"+sqltext(desc)+"','"+sqltext(sortid)+"','"+sqltext(code)+"')";
 				try
 				{
-					con.executesql(sql);
+					id=con.getdatatable(sql+" select @@IDENTITY id","a").Rows[0]["id"].ToString();
 					this.ShowMessage("保存成功!");
 					isnew=false;
 				

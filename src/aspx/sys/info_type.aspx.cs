@@ -94,7 +94,7 @@ namespace health.aspx.sys
                 return;
             }
 
-			strSql= " insert into t_system_baseinfo(info_type) values('"+tb_info_type.Text.Replace("'","''") +"')";  
+			strSql= " insert into t_system_baseinfo(info_type) values('"+strInfoType.Replace("'","''") +"')";  
 			try
 			{
 				con.executesql(strSql);
@@ -103,6 +103,7 @@ namespace health.aspx.sys
 			catch
 			{
 				msg="alert('保存失败!')";
+				return;
 			}		
 
 			TreeNode nd = new TreeNode();	
@@ -135,6 +136,11 @@ namespace health.aspx.sys
 
 		protected void btnModify_Click(object sender, System.EventArgs e)
 		{
+			if(tvBase.SelectedNodeIndex==String.Empty)
+			{
+				msg="alert('请选择一个类型!')";
+				return;
+			}
 			string oldType= tvBase.GetNodeFromIndex(tvBase.SelectedNodeIndex).Text;
             string newType = tb_info_type.Text.Trim();
 			if(oldType=="角色类型") {ShowMessage("该类型由系统定义，不能修改!");return;}	

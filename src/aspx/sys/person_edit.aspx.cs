@@ -185,7 +185,7 @@ namespace health.aspx.sys
 			else
 			{
 				sql="Update t_system_user set user_id='"+SqlText(txtUserid.Text)+"',user_name='"+SqlText(txtUserName.Text)+"'"
-					+",sex='"+sex+"'"+",password='"+SqlText(pwd)+"' where id="+id;
+					+",sex='"+sex+"'"+(pwd!=""?",password='"+SqlText(pwd)+"'":"")+" where id="+id;
 				
 				
 			}

@@ -143,7 +143,7 @@ namespace health.aspx.sys
                     hd_deptname.Value = this.deptname;
                 }
 
-                this.lb.Text = this.deptname;
+                this.lb.Text = Server.HtmlEncode(this.deptname);
                 this.tj=Request.Params["tj"];
                 this.txtvalue=Request.Params["value"];
 
@@ -251,7 +251,7 @@ namespace health.aspx.sys
            str = recordId.ToString();
            try
            {
-               con.executesql("delete from T_CHECK_INFO where user_id=(select user_id from t_system_user where id=" + str + ")");
+               con.executesql("delete from T_CHECK_INFO where user_id=(select user_id from t_system_user where id=" + str + " and user_id<>'admin')");
                con.executesql("delete from t_system_user where id =" + str+" and user_id<>'admin'");
 				
 				ShowMessage("删除成功!");
@@ -298,7 +298,7 @@ namespace health.aspx.sys
 				try{
 			dv= con.getdataview(sql,"a");
 				}catch{
-				 ShowMessage("没有相关数据!");
+				 ShowMessage("查询出错，请重试！");
 
 				return;
 				}

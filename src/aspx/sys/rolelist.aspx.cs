@@ -88,7 +88,7 @@ namespace health.aspx.sys
 				}
 				if (type=="user")
 				{
-					node.NavigateUrl = "roleusers.aspx?id="+sid+"&name="+ sname;
+					node.NavigateUrl = "roleusers.aspx?id="+sid+"&name="+ HttpUtility.UrlEncode(sname);
 				}
 			}
 		}

@@ -139,8 +139,8 @@ namespace health.aspx.sys
 				else
 				{
 					this.ViewState["SortOrder"]="id";
-					this.ViewState["OrderDire"]="desc";
-					lblGroupName.Text=name;
+					this.ViewState["OrderDire"]="Desc";
+					lblGroupName.Text=Server.HtmlEncode(name);
 					BindData1();
 					BindData2();
 				}
@@ -206,7 +206,7 @@ namespace health.aspx.sys
 			}
 			catch
 			{
-				ShowMessage("没有相关数据!");
+				ShowMessage("查询出错，请重试！");
 				return;
 			}
 			string viewsort=(string)ViewState["SortOrder"]+" "+
@@ -243,7 +243,7 @@ namespace health.aspx.sys
 			}
 			catch
 			{
-				ShowMessage("没有相关数据!");
+				ShowMessage("查询出错，请重试！");
 				return;
 			}
 			string viewsort=(string)ViewState["SortOrder"]+" "+

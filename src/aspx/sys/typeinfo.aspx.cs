@@ -65,7 +65,7 @@ namespace health.aspx.sys
 				node2.NodeData=name2;
 				node.Nodes.Add(node2);
 				node2.Expanded=true;
-				node2.NavigateUrl="fieldinfo.aspx?typeId="+name2;
+				node2.NavigateUrl="fieldinfo.aspx?typeId="+HttpUtility.UrlEncode(name2);
 			}
 		}
 
@@ -85,7 +85,7 @@ namespace health.aspx.sys
 				node2.NodeData=name2;
 				tvBase.Nodes.Add(node2);
 				node2.Expanded=true;
-				node2.NavigateUrl="fieldinfo.aspx?typeId="+name2;
+				node2.NavigateUrl="fieldinfo.aspx?typeId="+HttpUtility.UrlEncode(name2);
 			}
 		}
 
@@ -128,7 +128,7 @@ namespace health.aspx.sys
 			}
 			//-------------end check--------------------
 
-			sql=" insert into t_info(type,item) values('"+sqlstr(tb_info_type.Text)+"','r1')";
+			sql=" insert into t_info(type,item) values('"+sqlstr(name)+"','r1')";
 			try
 			{
 				con.executesql(sql);
@@ -137,11 +137,12 @@ namespace health.aspx.sys
 			catch
 			{
 				msg="alert('增加失败!')";
+				return;
 			}
 			Microsoft.Web.UI.WebControls.TreeNode node = new Microsoft.Web.UI.WebControls.TreeNode();
 			node.Text=name;
 			node.NodeData=name;
-			node.NavigateUrl="fieldinfo.aspx?typeId="+name;
+			node.NavigateUrl="fieldinfo.aspx?typeId="+HttpUtility.UrlEncode(name);
 			tvBase.Nodes.Add(node);
 			tvBase.SelectedNodeIndex = node.GetNodeIndex();              
 		}
@@ -181,6 +182,11 @@ namespace health.aspx.sys
 
 		protected void btnModify_Click(object sender, System.EventArgs e)
 		{
+			if(tvBase.SelectedNodeIndex == string.Empty)
+			{
+				msg="alert('请选择一个类型!')";
+				return;
+			}
 			string name_before=tvBase.GetNodeFromIndex(tvBase.SelectedNodeIndex).Text;
 			string name_after=tb_info_type.Text.Trim();
 			if(name_after.Length==0)
