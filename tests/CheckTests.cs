@@ -201,6 +201,8 @@ public class CheckTests
         Assert.Contains("检查日期超出范围", Save(DateTime.Today.AddDays(2).ToString("yyyy-MM-dd")).Html);
         var saved = Save(date);
         Assert.Contains("增加成功", saved.Html);
+        // saved again on the same page, the new record is updated
+        Assert.Contains("更新成功", b.Post(saved, "btn_save", Form(saved, new() { ["tb_check_date"] = date, ["hd"] = "'';v3;v2", ["tb_doctor"] = "李医生" })).Html);
 
         // 继续添加: a blank form for the same employee
         var more = b.Post(saved, "btn_continue", Form(saved));
@@ -212,7 +214,7 @@ public class CheckTests
         Assert.Equal(date, row.Children[4].TextContent.Trim());
 
         p = b.Get("aspx/dangan/check_edit.aspx?id=" + Key(row));
-        Assert.Equal((date, "v2", "v3", ""), (p["tb_check_date"].GetAttribute("value"), p["r2"].GetAttribute("value"), p["r3"].GetAttribute("value"), p["r1"].GetAttribute("value")));
+        Assert.Equal((date, "v2", "v3", "", "李医生"), (p["tb_check_date"].GetAttribute("value"), p["r2"].GetAttribute("value"), p["r3"].GetAttribute("value"), p["r1"].GetAttribute("value"), p["tb_doctor"].GetAttribute("value")));
         Assert.Contains("更新成功", b.Post(p, "btn_save", Form(p, new() { ["hd"] = "5'10;w3;v2", ["tb_result"] = "<B超>未见异常" })).Html);
         p = b.Get("aspx/dangan/check_edit.aspx?id=" + Key(row));
         Assert.Equal(("5'10", "v2", "w3", "<B超>未见异常"), (p["r1"].GetAttribute("value"), p["r2"].GetAttribute("value"), p["r3"].GetAttribute("value"), p["tb_result"].TextContent.Trim()));

@@ -486,7 +486,7 @@ namespace health.aspx
 					"commit tran ";
 				try
 				{
-					con.executesql(sql);
+					this.id=con.getdatatable(sql+" select @@IDENTITY id","a").Rows[0]["id"].ToString();
 					JavaScript_msg("alert('增加成功!');");
 					isnew=false;
 				}
