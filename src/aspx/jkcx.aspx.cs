@@ -219,14 +219,14 @@ namespace health.aspx
                 sql = "select * from t_info where type='" + strtype.Replace("'", "''") + "'";
                 DataView dv = con.getdataview(sql, "b");
                 int count = dv.Count;
-                int rownum;
-                if (count % 9 == 0) rownum = (count / 9);
-                else rownum = (count / 9) + 1;
+                int trcount;
+                if (count % 9 == 0) trcount = (count / 9);
+                else trcount = (count / 9) + 1;
                 SqlDataReader dr = con.getdatareader(sql);
 
                 str += "<TD><input id='p.check_date' type='checkbox' name='体检日期'  " + checkset("p.check_date") + " /><label for='cb_check_date'>体检日期</label></TD><TD><input id='p.report_date' type='checkbox' name='报告日期'  " + checkset("p.report_date") + " /><label for='cb_report_date'>报告日期</label></TD><TD><input id='p.DOCTOR' type='checkbox' name='送检医生'  " + checkset("p.DOCTOR") + " /><label for='cb_dctor'>送检医生</label></TD><TD><input id='p.result' type='checkbox' name='结论'  " + checkset("p.result") + " /><label for='cb_result'>结论</label></TD></TR>";
 
-                for (int i = 0; i < rownum; i++)
+                for (int i = 0; i < trcount; i++)
                 {
                     str += "<TR>";
                     for (int j = 0; j < 9; j++)

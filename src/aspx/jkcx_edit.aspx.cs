@@ -204,15 +204,15 @@ namespace health.aspx
 			string sql="select * from t_info where type='"+type+"'";
 			DataTable dtype = con.getdatatable(sql, "b");
 			int count=dtype.Rows.Count;
-			int num;
+			int trcount;
 			if(count%2!=0)
-				num = count/2+1;
+				trcount = count/2+1;
 			else
-				num = count/2;
+				trcount = count/2;
 			SqlDataReader dr=con.getdatareader(sql);
 			string body="";
 			string para="",paraname,paravalue;
-			for(int i=0;i<num;i++)
+			for(int i=0;i<trcount;i++)
 			{
 				if(dr.Read())
 				{
@@ -245,15 +245,15 @@ namespace health.aspx
 			string sql="select * from t_info where type='"+type+"'";
 			DataTable dtype = con.getdatatable(sql, "b");
 			int count=dtype.Rows.Count;
-			int num;
+			int trcount;
 			if(count%2!=0)
-				num = count/2+1;
+				trcount = count/2+1;
 			else
-				num = count/2;
+				trcount = count/2;
 			SqlDataReader dr=con.getdatareader(sql);
 			string body="";
 			string para="",paraname,paravalue;
-			for(int i=0;i<num;i++)
+			for(int i=0;i<trcount;i++)
 			{
 				if(dr.Read())
 				{

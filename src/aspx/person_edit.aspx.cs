@@ -104,9 +104,9 @@ namespace health.aspx
 		{
 			get
 			{
-				object deptid = this.ViewState["deptid"];
-				if (deptid == null) return string.Empty;
-				else return (string)deptid;
+				object obj = this.ViewState["deptid"];
+				if (obj == null) return string.Empty;
+				else return (string)obj;
 			}
 			set
 			{
@@ -118,9 +118,9 @@ namespace health.aspx
 		{
 			get
 			{
-				object deptividname = this.ViewState["deptname"];
-				if (deptividname == null) return string.Empty;
-				else return (string)deptividname;
+				object obj = this.ViewState["deptname"];
+				if (obj == null) return string.Empty;
+				else return (string)obj;
 			}
 			set
 			{

@@ -203,9 +203,9 @@ namespace health.aspx
                 return;
             }
 
-            string SortExws = (string)this.ViewState["SortOrder"] + " " + (string)this.ViewState["OrderDire"];
+            string sortstr = (string)this.ViewState["SortOrder"] + " " + (string)this.ViewState["OrderDire"];
 
-            dv.Sort = SortExws;
+            dv.Sort = sortstr;
 
             Pager1.RecordCount = dv.Count;
             Pager1.PageSize = int.Parse(rownum);

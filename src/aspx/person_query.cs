@@ -115,7 +115,7 @@ namespace health.aspx{
 			if((row_num%2)==0) rows=row_num/2;
 			else rows=(row_num/2)+1;
 			SqlDataReader dr=con.getdatareader(sql);
-			string sqlstr="";
+			string strRows="";
 			for (int i=0;i<rows;i++)
 			{
 				try
@@ -125,19 +125,19 @@ namespace health.aspx{
 						string item=dr["item"].ToString();
 						string item_name=dr["item_name"].ToString();
 						string value=dtable.Rows[0][item].ToString();
-						sqlstr=sqlstr+"<TR height='25'><TD class='sys_grid_cell_label' style=\"width: 20%;\" height='25'>&nbsp;&nbsp;"+HttpUtility.HtmlEncode(item_name)+"</TD><TD class='sys_grid_cell' style=\"width:'30%';\" height='25'><INPUT class='sys_editbox' id='"+HttpUtility.HtmlEncode(item)+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+HttpUtility.HtmlEncode(value)+"'></TD>";
+						strRows=strRows+"<TR height='25'><TD class='sys_grid_cell_label' style=\"width: 20%;\" height='25'>&nbsp;&nbsp;"+HttpUtility.HtmlEncode(item_name)+"</TD><TD class='sys_grid_cell' style=\"width:'30%';\" height='25'><INPUT class='sys_editbox' id='"+HttpUtility.HtmlEncode(item)+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+HttpUtility.HtmlEncode(value)+"'></TD>";
 					}
 					if(dr.Read())
 					{
 					    string item=dr["item"].ToString();
 						string item_name=dr["item_name"].ToString();
 						string value=dtable.Rows[0][item].ToString();
-						sqlstr=sqlstr+"<TD class='sys_grid_cell_label' style=\"width:20%;\" >&nbsp;&nbsp;"+HttpUtility.HtmlEncode(item_name)+"</TD><TD class='sys_grid_cell' width='30%'><INPUT class='sys_editbox' id='"+HttpUtility.HtmlEncode(item)+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+HttpUtility.HtmlEncode(value)+"' ></TD></TR>";	
+						strRows=strRows+"<TD class='sys_grid_cell_label' style=\"width:20%;\" >&nbsp;&nbsp;"+HttpUtility.HtmlEncode(item_name)+"</TD><TD class='sys_grid_cell' width='30%'><INPUT class='sys_editbox' id='"+HttpUtility.HtmlEncode(item)+"' style=\"width:'100%';\" type='text' name='tb' runat='server' value='"+HttpUtility.HtmlEncode(value)+"' ></TD></TR>";	
 						
 					}
 					else
 					{
-						sqlstr=sqlstr+"<TD class='sys_grid_cell_label' style=\"width:20%;\" ></TD><TD class='sys_grid_cell' style=\"width:'30%';\"></TD></TR>";
+						strRows=strRows+"<TD class='sys_grid_cell_label' style=\"width:20%;\" ></TD><TD class='sys_grid_cell' style=\"width:'30%';\"></TD></TR>";
 					}
 				}
 				catch
@@ -147,7 +147,7 @@ namespace health.aspx{
 					ShowMessage("查询出错，请重试！");
 				}
 			}
-			this.rows=sqlstr;
+			this.rows=strRows;
 			dr.Close();
 			con.sqlcon.Close();
 		}

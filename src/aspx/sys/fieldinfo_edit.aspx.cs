@@ -29,11 +29,11 @@ namespace health.aspx.sys
 		{
 			get
 			{
-				object sdir=this.ViewState["isnew"];
-				if(sdir==null)
+				object obj=this.ViewState["isnew"];
+				if(obj==null)
 					return false;
 				else
-					return (bool)sdir;
+					return (bool)obj;
 			}
 			set
 			{
@@ -44,8 +44,8 @@ namespace health.aspx.sys
 		{
 			get
 			{
-				object sdir=this.ViewState["id"];
-				if(sdir==null)
+				object obj=this.ViewState["id"];
+				if(obj==null)
 					return "";
 				else
 					return this.ViewState["id"].ToString() ;

@@ -87,8 +87,8 @@ namespace health.aspx.sys
             if (strInfoType.Length == 0) return;
             //判断添加的基础类型是否已经存在
             string strSql = "select * from t_system_baseinfo where info_type='" + strInfoType.Replace("'", "''") + "'";
-            DataTable obj = con.getdatatable(strSql, "a");
-            if (obj.Rows.Count > 0)
+            DataTable dt = con.getdatatable(strSql, "a");
+            if (dt.Rows.Count > 0)
             {
                 msg = "alert('该类型已经存在!')";
                 return;

@@ -330,16 +330,16 @@ namespace health.aspx.sys
            ds = con.getdataset(sql);
            for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
            {
-               string cmd = ds.Tables[0].Rows[i]["id"].ToString();
+               string idtemp = ds.Tables[0].Rows[i]["id"].ToString();
                if (sid == "")
                {
-                   sid = cmd;
+                   sid = idtemp;
                }
                else
                {
-                   sid += "," + cmd;
+                   sid += "," + idtemp;
                }
-               allid(cmd);
+               allid(idtemp);
            }
 
        }

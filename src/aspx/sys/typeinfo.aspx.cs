@@ -55,13 +55,13 @@ namespace health.aspx.sys
 
 			sql="select distinct info_type from t_system_baseinfo ";
 			DataSet ds=con.getdataset(sql);
-			DataRow[] dr;
-			dr=ds.Tables[0].Select();
-			foreach(DataRow drs in dr)
+			DataRow[] drs;
+			drs=ds.Tables[0].Select();
+			foreach(DataRow dr in drs)
 			{
-				name2=drs["info_type"].ToString();
+				name2=dr["info_type"].ToString();
 				Microsoft.Web.UI.WebControls.TreeNode node2 = new Microsoft.Web.UI.WebControls.TreeNode();
-				node2.Text=drs["menu_name"].ToString();
+				node2.Text=dr["menu_name"].ToString();
 				node2.NodeData=name2;
 				node.Nodes.Add(node2);
 				node2.Expanded=true;
@@ -75,11 +75,11 @@ namespace health.aspx.sys
 			string sql,name2;
 			sql="select distinct type from t_info ";
 			DataSet ds=con.getdataset(sql);
-			DataRow[] dr;
-			dr=ds.Tables[0].Select();
-			foreach(DataRow drs in dr)
+			DataRow[] drs;
+			drs=ds.Tables[0].Select();
+			foreach(DataRow dr in drs)
 			{
-				name2=drs["type"].ToString();
+				name2=dr["type"].ToString();
 				Microsoft.Web.UI.WebControls.TreeNode node2 = new Microsoft.Web.UI.WebControls.TreeNode();
 				node2.Text=name2;
 				node2.NodeData=name2;
