@@ -295,7 +295,7 @@ namespace health
 					{
 						rolelst.Add(dataReader2["info_code"].ToString () ) ;
 					}
-					per.Rolelst=(ArrayList)rolelst;
+					per.Rolelst=rolelst;
 				}
 				catch
 				{

@@ -65,8 +65,7 @@ namespace health
             // ended before anything uses it.
             per = (perinfo)Session["per"];
 
-            string str = Request.ApplicationPath;
-            string str1 = str.TrimStart('/');
+            string str1 = Request.ApplicationPath.TrimStart('/');
             if (Session["per"] == null)
             {
                 // Redirects the top frame rather than this frame, so a page inside a frameset

@@ -49,8 +49,7 @@ namespace health.aspx
 		{
 			 if (Pager1.msg=="del")
 			{
-				string tmp=pathTextBox.Value;
-				if (tmp=="")
+				if (pathTextBox.Value=="")
 					infoLabel.Text="请选择一条记录!";
 				else
 				{

@@ -425,7 +425,7 @@ namespace health.aspx
 				ShowMessage("检查日期超出范围!");
 				return;
 			}
-			string result2=tb_result.Text;
+			string result=tb_result.Text;
 			string doctor=tb_doctor.Value;
 			string reportdate;
 			if(tb_report_date.Value=="")
@@ -433,8 +433,7 @@ namespace health.aspx
 			else
 				reportdate="'"+sqlstr(tb_report_date.Value)+"'";
 
-			string tbn=hd.Value;
-			string[] tb=tbn.Split(';');
+			string[] tb=hd.Value.Split(';');
 			string grow,brow;
 			string[] items=allfield.Split(',');
 			grow="";brow="";
@@ -474,7 +473,7 @@ namespace health.aspx
 					"'"+sqlstr(user_id)+"'," +
 					"@checkdate,"+
 					"'"+sqlstr(ddl_check_type.SelectedValue)+"',"+
-					"'"+sqlstr(result2)+"'," +
+					"'"+sqlstr(result)+"'," +
 					"'"+sqlstr(doctor)+"'," +
 					"@reportdate)  " +
 					"  "+
@@ -506,7 +505,7 @@ namespace health.aspx
 					brow+
 					"check_date=@checkdate,"+
 					"check_type='"+sqlstr(ddl_check_type.SelectedValue)+"',"+
-					"result='"+sqlstr(result2)+"'," +
+					"result='"+sqlstr(result)+"'," +
 					"doctor='"+sqlstr(doctor)+"'," +
 					"report_date=@reportdate " +
 					" where id='"+sqlstr(id)+"'"+

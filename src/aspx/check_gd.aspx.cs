@@ -134,11 +134,11 @@ namespace health.aspx
 		}
 
 		#region 分页控件事件
-		private new void Pager1_NavigationClick(object sender,EventArgs e)
+		private void Pager1_NavigationClick(object sender,EventArgs e)
 		{
 			if(Pager1.msg=="add")
 			{
-					url="../showModal.aspx?url=dangan/check_edit.aspx?id="+""+"~userid="+usid;
+					url="../showModal.aspx?url=dangan/check_edit.aspx?id=~userid="+usid;
 			}
 			else if(Pager1.msg=="del")
 			{

@@ -293,7 +293,6 @@ namespace health.aspx
                         this.caption = item;
                         this.xcaption = "&xcaption=" + Server.UrlEncode(xc);
                         this.ycaption = "&ycaption=" + Server.UrlEncode("人数");
-                        string my = "&strSql=" + sql;
                         this.ChartSql = sql;
 					}
 		}

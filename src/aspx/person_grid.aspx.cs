@@ -199,8 +199,7 @@ namespace health.aspx
 		{
 			if(Pager1.msg=="add")
 			{
-				string id="";
-				url="../showModal.aspx?url=dangan/person_edit.aspx?id="+id+"~deptid="+deptid+"~deptname="+deptname;
+				url="../showModal.aspx?url=dangan/person_edit.aspx?id=~deptid="+deptid+"~deptname="+deptname;
 			}
 			else if(Pager1.msg=="del")
 			{
@@ -314,9 +313,7 @@ namespace health.aspx
 				return;
 			}
 			
-			string sortby;
-			sortby=ViewState["SortOrder"]+" "+ViewState["OrderDire"];
-			dv.Sort =sortby;
+			dv.Sort =ViewState["SortOrder"]+" "+ViewState["OrderDire"];
 
             Pager1.RecordCount = dv.Count;
             Pager1.PageSize = int.Parse(rownum);
@@ -365,7 +362,7 @@ namespace health.aspx
 			}
 			else
 			{
-				this.ViewState["SortOrder"]=e.SortExpression;; 
+				this.ViewState["SortOrder"]=e.SortExpression; 
 			}
 						
 			foreach(DataControlField dc in gdv.Columns)

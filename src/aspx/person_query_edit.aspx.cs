@@ -29,8 +29,7 @@ namespace health.aspx
                 return ViewState["rows"].ToString ();
             }
             set{
-                string str = value;
-                ViewState["rows"] = str;
+                ViewState["rows"] = value;
             }
         }
 
@@ -42,8 +41,7 @@ namespace health.aspx
             }
             set
             {
-                string str = value;
-                ViewState["id"] = str;
+                ViewState["id"] = value;
             }
         }
 

@@ -252,7 +252,7 @@ namespace health.aspx
                 tb_blood.Text = drtop["blood"].ToString();
                 tb_birth_date.Text = drtop["birth_date"].ToString();
                 tb_duty.Text = drtop["work_type"].ToString();
-                tb_cure.Text = drtop["cure"].ToString(); ;
+                tb_cure.Text = drtop["cure"].ToString();
                 tb_health.Text = drtop["health"].ToString();
                 tb_mate.Text = drtop["mate"].ToString();
                 tb_memo.Text = drtop["memo"].ToString();
@@ -292,8 +292,7 @@ namespace health.aspx
                 ShowMessage("没有相关数据!");
                 return;
             }
-            string sortField = (string)ViewState["SortOrder"] + " " + (string)ViewState["OrderDire"];
-            dv.Sort = sortField;
+            dv.Sort = (string)ViewState["SortOrder"] + " " + (string)ViewState["OrderDire"];
             Pager1.RecordCount = dv.Count;
 
             #region 每页导航

@@ -207,9 +207,7 @@ namespace health.aspx
         /// </summary>
         public string getpath(object file)
         {
-            string sqlpath = "";
-            sqlpath = "../xmfjxz.aspx?file=../upfile/" + HttpUtility.UrlEncode(System.Convert.ToString(file));
-            return sqlpath;
+            return "../xmfjxz.aspx?file=../upfile/" + HttpUtility.UrlEncode(System.Convert.ToString(file));
         }
 
       
@@ -279,8 +277,8 @@ namespace health.aspx
             {
                 // Running row number across pages, e.g. row 2 on page 3 with 10 per page gives
                 // 1+2+20 = 23.
-                int num = e.Row.RowIndex + 1 + (Pager1.CurrentPageIndex - 1) * Pager1.PageSize;
-                e.Row.Cells[0].Text = num.ToString();
+                int rowNumber = e.Row.RowIndex + 1 + (Pager1.CurrentPageIndex - 1) * Pager1.PageSize;
+                e.Row.Cells[0].Text = rowNumber.ToString();
                 string id = e.Row.Cells[1].Text.Trim();
                 e.Row.Attributes.Add("onclick", "OnRowClick('gdv','hd','" + id + "')");
                 

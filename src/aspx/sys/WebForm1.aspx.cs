@@ -144,7 +144,7 @@ namespace health.aspx.sys
 		{
 			if (label3.Text != "")
 			{
-				if (textBox1.Text.TrimEnd(new char[]{}).Equals(label3.Text.TrimEnd(new char[]{})))
+				if (textBox1.Text.TrimEnd().Equals(label3.Text.TrimEnd()))
 				{
 					msg="alert('注册成功')";
 				}else

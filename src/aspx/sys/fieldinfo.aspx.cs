@@ -142,11 +142,11 @@ namespace health.aspx.sys
 		#endregion
 
 		#region 分页控件事件
-		private new void Pager1_NavigationClick(object sender,EventArgs e)
+		private void Pager1_NavigationClick(object sender,EventArgs e)
 		{
 			if(Pager1.msg=="add")
 			{
-				url="../showModal.aspx?url=sys/fieldinfo_edit.aspx?id="+""+"~typeid="+type_id;
+				url="../showModal.aspx?url=sys/fieldinfo_edit.aspx?id=~typeid="+type_id;
 			}
 			else if(Pager1.msg=="del")
 			{

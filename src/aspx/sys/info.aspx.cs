@@ -59,10 +59,10 @@ namespace health.aspx.sys
 			node.Expanded = true;
 
 			string sql = "select distinct info_type from t_system_baseinfo ";
-			DataSet argds;
+			DataSet ds;
 						 
-			argds = con.getdataset(sql);
-			DataRow[] masterRows = argds.Tables[0].Select();
+			ds = con.getdataset(sql);
+			DataRow[] masterRows = ds.Tables[0].Select();
 			foreach( DataRow masterRow in masterRows )
 			{
 				string strNodeValue = masterRow["info_type"].ToString();
@@ -81,10 +81,10 @@ namespace health.aspx.sys
 		{
 			string strNodeValue;
 			string sql = "select distinct info_type from t_database ";
-			DataSet argds;
+			DataSet ds;
 						 
-			argds = con.getdataset(sql);
-			DataRow[] masterRows = argds.Tables[0].Select();
+			ds = con.getdataset(sql);
+			DataRow[] masterRows = ds.Tables[0].Select();
 			TreeNode tmpNode;
 			foreach( DataRow masterRow in masterRows )
 			{
@@ -194,14 +194,8 @@ namespace health.aspx.sys
 				
 			try
 			{
-				csqlcon _csqlcon=con;
-				string[] cmmdtext=
-				{
-					"update t_database set info_type='",SqlText(strText),"'", 
-					" where info_type ='",SqlText(name),"'"
-				};
-				string sql=String.Concat(cmmdtext);
-				_csqlcon.executesql(sql);
+				string sql="update t_database set info_type='"+SqlText(strText)+"' where info_type ='"+SqlText(name)+"'";
+				con.executesql(sql);
 				msg="alert('修改成功！');window.location=window.location.href;";
 			}
 			catch
