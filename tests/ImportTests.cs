@@ -73,7 +73,7 @@ public class ImportTests
     {
         var (b, p, type, header) = OpenUpload();
         // A note column right of the template and a row below the range stay out of the import.
-        var wide = (string[][])[[.. header, "备注"], [.. Row(header, Unique("rng"), "2024-04-01"), "x"], [.. Row(header, "", "2024-04-02"), "y"]];
+        string[][] wide = [[.. header, "备注"], [.. Row(header, Unique("rng"), "2024-04-01"), "x"], [.. Row(header, "", "2024-04-02"), "y"]];
         var xls = Xls("Sheet1", wide);
         var done = b.Post(p, "btn_upload", new() { ["ddl_type"] = type, ["tb_ls"] = ColumnLetter(header.Length - 1), ["tb_hs"] = "2" }, ("fileup", "range.xls", xls));
         Assert.Equal("数据成功上传1条,成功率为100%！", Alert(done));

@@ -6,7 +6,7 @@ namespace Health.Tests;
 
 public class LoginFrameTests
 {
-    // Posts the login form without following the redirect (the users' own pages come with another issue):
+    // Posts the login form without following the redirect:
     // returns where it sends the browser, and a client that holds the session.
     static (string, HttpClient) LoginRedirect(string user, string password)
     {

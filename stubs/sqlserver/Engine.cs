@@ -166,7 +166,7 @@ namespace SqlServerStandIn
                     }
                     return;
                 case SetVariableStatement sv:
-                    Variable(b, sv.Variable.Name).Value = Values.Coerce(Variable(b, sv.Variable.Name).Type, Eval(b, sv.Expression));
+                    { var v = Variable(b, sv.Variable.Name); v.Value = Values.Coerce(v.Type, Eval(b, sv.Expression)); }
                     return;
                 case BeginTransactionStatement _:
                     if (st.TranCount == 0) { Exec(Conn(s), IsMaster(s.Database) ? "BEGIN" : "BEGIN IMMEDIATE"); st.TranDb = s.Database; }

@@ -389,17 +389,17 @@ namespace SqlServerStandIn
                 case UnaryExpression u: return (u.UnaryExpressionType == UnaryExpressionType.Negative ? "-(" : u.UnaryExpressionType == UnaryExpressionType.BitwiseNot ? "~(" : "(") + E(u.Expression) + ")";
                 case BinaryExpression b:
                     // Parenthesized: the tree has T-SQL's precedence, and SQLite's differs (| and & below +, || above *).
-                    string a = E(b.FirstExpression), c2 = E(b.SecondExpression);
+                    string left = E(b.FirstExpression), right = E(b.SecondExpression);
                     switch (b.BinaryExpressionType)
                     {
-                        case BinaryExpressionType.Add: return "(" + a + (IsConcat(TypeOf(b.FirstExpression), TypeOf(b.SecondExpression)) ? " || " : " + ") + c2 + ")";
-                        case BinaryExpressionType.Subtract: return "(" + a + " - " + c2 + ")";
-                        case BinaryExpressionType.Multiply: return "(" + a + " * " + c2 + ")";
-                        case BinaryExpressionType.Divide: return "(" + a + " / " + c2 + ")";
-                        case BinaryExpressionType.Modulo: return "(" + a + " % " + c2 + ")";
-                        case BinaryExpressionType.BitwiseAnd: return "(" + a + " & " + c2 + ")";
-                        case BinaryExpressionType.BitwiseOr: return "(" + a + " | " + c2 + ")";
-                        default: return "((" + a + " | " + c2 + ") - (" + a + " & " + c2 + "))";
+                        case BinaryExpressionType.Add: return "(" + left + (IsConcat(TypeOf(b.FirstExpression), TypeOf(b.SecondExpression)) ? " || " : " + ") + right + ")";
+                        case BinaryExpressionType.Subtract: return "(" + left + " - " + right + ")";
+                        case BinaryExpressionType.Multiply: return "(" + left + " * " + right + ")";
+                        case BinaryExpressionType.Divide: return "(" + left + " / " + right + ")";
+                        case BinaryExpressionType.Modulo: return "(" + left + " % " + right + ")";
+                        case BinaryExpressionType.BitwiseAnd: return "(" + left + " & " + right + ")";
+                        case BinaryExpressionType.BitwiseOr: return "(" + left + " | " + right + ")";
+                        default: return "((" + left + " | " + right + ") - (" + left + " & " + right + "))";
                     }
                 case CastCall cc: return Convert(TypeName(cc.DataType), cc.Parameter, null);
                 case ConvertCall cv: return Convert(TypeName(cv.DataType), cv.Parameter, cv.Style);

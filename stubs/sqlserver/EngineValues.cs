@@ -118,12 +118,12 @@ namespace SqlServerStandIn
             if (IsNull(v)) return DBNull.Value;
             try
             {
-                if (t == typeof(string)) return v is double d ? d.ToString(Inv) : v is byte[] ? BitConverter.ToString((byte[])v) : v.ToString();
+                if (t == typeof(string)) return v is double d ? d.ToString(Inv) : v is byte[] bytes ? BitConverter.ToString(bytes) : v.ToString();
                 if (t == typeof(DateTime))
                     return DateTime.TryParseExact(v.ToString(), DateFormat, Inv, DateTimeStyles.None, out var dt) ? dt
                         : Date(v, false) is string s ? DateTime.ParseExact(s, DateFormat, Inv) : (object)DBNull.Value;
                 if (t == typeof(bool)) return Convert.ToInt64(Float(v)) != 0;
-                if (t == typeof(int) || t == typeof(long)) v = v is string ? Float(v) : v;
+                if ((t == typeof(int) || t == typeof(long)) && v is string) v = Float(v);
                 return Convert.ChangeType(v, t, Inv);
             }
             catch (Exception) { return DBNull.Value; }

@@ -105,7 +105,7 @@ namespace SqlServerStandIn
         void PreLogin()
         {
             // VERSION, ENCRYPTION = NOT_SUP, INSTOPT, THREADID, MARS off
-            byte[][] opts = { new byte[] { 15, 0, 0x07, 0xD0, 0, 0 }, new byte[] { 2 }, new byte[] { 0 }, new byte[4], new byte[] { 0 } };
+            byte[][] opts = { [.. Version, 0, 0], new byte[] { 2 }, new byte[] { 0 }, new byte[4], new byte[] { 0 } };
             int off = opts.Length * 5 + 1;
             for (int i = 0; i < opts.Length; i++)
             {
