@@ -100,7 +100,7 @@ namespace health.aspx.sys
 			{
 				if((Request.Params["typeId"]!=null)&&(Request.Params["typeId"].ToString()!=""))
 					type_id = Request.Params["typeId"].ToString();
-				lblShowMsg.Text=type_id;
+				lblShowMsg.Text=Server.HtmlEncode(type_id);
 				this.ViewState["SortOrder"]="sort_id";
 				this.ViewState["OrderDire"]="asc";
 				this.DataGridDataBind();
