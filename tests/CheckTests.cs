@@ -195,14 +195,17 @@ public class CheckTests
         Assert.Equal(new[] { "r2" }, trs[1].QuerySelectorAll("input[name=tb]").Select(i => i.Id));
         Assert.Contains("乙", trs[0].TextContent);
 
-        Page Save(string d) => b.Post(p, "btn_save", Form(p, new() { ["tb_check_date"] = d, ["hd"] = "'';v3;v2" }));
+        Page Save(string d) => b.Post(p, "btn_save", Form(p, new() { ["tb_check_date"] = d, ["hd"] = "'';v3;v2", ["tb_doctor"] = "李医生" }));
+        // what the page's gather() writes into hd from the item boxes
+        static string Gather(Page q) => string.Join(";", q.Doc.GetElementsByName("tb").Select(i => i.GetAttribute("value") is null or "" ? "''" : i.GetAttribute("value")));
         Assert.Contains("检查日期不能为空", Save("").Html);
         Assert.Contains("请选择正确的日期格式", Save("2001-13-45").Html);
         Assert.Contains("检查日期超出范围", Save(DateTime.Today.AddDays(2).ToString("yyyy-MM-dd")).Html);
         var saved = Save(date);
         Assert.Contains("增加成功", saved.Html);
-        // saved again on the same page, the new record is updated
-        Assert.Contains("更新成功", b.Post(saved, "btn_save", Form(saved, new() { ["tb_check_date"] = date, ["hd"] = "'';v3;v2", ["tb_doctor"] = "李医生" })).Html);
+        // the page shows the record as stored; saved again with a new result, the new record is updated and keeps its items
+        Assert.Equal(("", "v3", "v2"), (saved["r1"].GetAttribute("value"), saved["r3"].GetAttribute("value"), saved["r2"].GetAttribute("value")));
+        Assert.Contains("更新成功", b.Post(saved, "btn_save", Form(saved, new() { ["hd"] = Gather(saved), ["tb_result"] = "复查" })).Html);
 
         // 继续添加: a blank form for the same employee
         var more = b.Post(saved, "btn_continue", Form(saved));
@@ -215,7 +218,9 @@ public class CheckTests
 
         p = b.Get("aspx/dangan/check_edit.aspx?id=" + Key(row));
         Assert.Equal((date, "v2", "v3", "", "李医生"), (p["tb_check_date"].GetAttribute("value"), p["r2"].GetAttribute("value"), p["r3"].GetAttribute("value"), p["r1"].GetAttribute("value"), p["tb_doctor"].GetAttribute("value")));
-        Assert.Contains("更新成功", b.Post(p, "btn_save", Form(p, new() { ["hd"] = "5'10;w3;v2", ["tb_result"] = "<B超>未见异常" })).Html);
+        var updated = b.Post(p, "btn_save", Form(p, new() { ["hd"] = "5'10;w3;v2" }));
+        Assert.Contains("更新成功", updated.Html);
+        Assert.Contains("更新成功", b.Post(updated, "btn_save", Form(updated, new() { ["hd"] = Gather(updated), ["tb_result"] = "<B超>未见异常" })).Html);
         p = b.Get("aspx/dangan/check_edit.aspx?id=" + Key(row));
         Assert.Equal(("5'10", "v2", "w3", "<B超>未见异常"), (p["r1"].GetAttribute("value"), p["r2"].GetAttribute("value"), p["r3"].GetAttribute("value"), p["tb_result"].TextContent.Trim()));
         Assert.Equal("<B超>未见异常", Rows(b.Post(list, "Button1", new() { ["ddl_tj"] = "check_type", ["tb_value"] = type })).Single().Children[6].TextContent);

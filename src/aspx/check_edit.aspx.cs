@@ -526,6 +526,7 @@ namespace health.aspx
 					throw ex;
 				}
 			}
+			show(this.id);
 		}
 		#endregion
 
